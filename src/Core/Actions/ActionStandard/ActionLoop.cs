@@ -1,0 +1,51 @@
+namespace TalreLin.Algebra.Core.Actions.ActionStandard
+{
+    /// <summary>
+    /// Replays its series, counting one loop each time the base reports the end. The end of the
+    /// series also clears its actions, so later loops run an empty series. m_NbLoop must be at
+    /// least 1, or the == test never stops it.
+    /// </summary>
+    public class ActionLoop : ActionSerie
+    {
+        public int m_CurrentLoop;
+        public int m_NbLoop = 1;
+
+        public ActionLoop(int _NbLoop)
+        {
+            m_NbLoop = _NbLoop;
+        }
+
+        public override void StartAction()
+        {                         // OnRenderAction Si ActionStart est differend, les valeurs d'ecran font des trucs marrants
+            base.StartAction();       
+            // Reset here so a restart loops from zero.
+            m_CurrentLoop = 0;
+        }
+
+        public override bool OnGUI()
+        {                        // OnRenderAction Si ActionStart est differend, les valeurs d'ecran font des trucs marrants
+            if (base.OnGUI())
+                return true;
+            else
+            {
+                m_CurrentLoop++;
+                if (m_CurrentLoop == m_NbLoop)
+                    return false;
+            }
+            return true;
+        }
+
+        public override bool DoAction()
+        {
+            if (base.DoAction())
+                return true;
+            else
+            {
+                m_CurrentLoop++;
+                if (m_CurrentLoop == m_NbLoop)
+                    return false;
+            }
+            return true;
+        }
+    }
+}
