@@ -2,7 +2,7 @@ namespace TalreLin.Algebra.App
 {
     using Ralvania.Profiles;
     using UniRx;
-    using Zenject;
+    using global::Zenject;
 
     /// <summary>
     /// This class represents the application context. It is the service layer. 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using Zenject;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.App
 {

@@ -20,6 +20,7 @@ using UnityEngine.Serialization;
 using Zenject;
 using Resources = UnityEngine.Resources;
 using Screen = UnityEngine.Screen;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core
 {

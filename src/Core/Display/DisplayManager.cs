@@ -7,6 +7,7 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Utilities.Log;
 using UnityEngine;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Display
 {

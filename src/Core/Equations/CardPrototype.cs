@@ -217,7 +217,7 @@ namespace TalreLin.Algebra.Core.Equations
 
 
     // In order to create prototypes easily, we store them all together here, in this "bank":
-    public class CardPrototypeBank : Zenject.IInitializable
+    public class CardPrototypeBank : global::Zenject.IInitializable
     {
         static readonly List<CardPrototype> prototypes = new List<CardPrototype>();
 

@@ -12,6 +12,7 @@ using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Tutorials;
 using TalreLin.Algebra.Utilities;
 using ActionCounter = TalreLin.Algebra.Core.Actions.ActionStandard.ActionCounter;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Levels
 {

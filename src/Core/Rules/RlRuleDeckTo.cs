@@ -10,6 +10,7 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Rules
 {

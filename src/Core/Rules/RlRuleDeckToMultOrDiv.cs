@@ -5,7 +5,7 @@ namespace TalreLin.Algebra.Core.Rules
     using TalreLin.Algebra.Core.Equations;
     using TalreLin.Algebra.Core.Levels;
     using TalreLin.Algebra.Utilities.Log;
-    using TalreLin.Algebra.Utilities.MouseController;
+    using static TalreLin.Algebra.Utilities.MouseController;
     using System;
     using System.Collections.Generic;
     using UnityEngine;

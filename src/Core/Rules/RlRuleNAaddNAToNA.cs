@@ -2,7 +2,7 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Utilities.Log;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Utilities;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 namespace TalreLin.Algebra.Core.Tutorials
 {
 	public class MthTutoBase : ActionBase

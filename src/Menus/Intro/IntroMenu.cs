@@ -1,6 +1,6 @@
 using System;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.App.ProfileContext;
+using static TalreLin.Algebra.App.ProfileContext;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Levels;

@@ -7,6 +7,7 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.LegacyGUIElements;
 using UnityEngine;
 using Zenject;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Options
 {

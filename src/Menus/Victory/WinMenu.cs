@@ -7,6 +7,7 @@ using TalreLin.Algebra.Localization;
 using TalreLin.Algebra.Utilities;
 using TalreLin.LegacyGUIElements;
 using UnityEngine;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Victory
 {

@@ -1,0 +1,10 @@
+namespace TalreLin.Algebra.Utilities.Log
+{
+    public enum Level
+    {
+        Debug,
+        Info,
+        Warn,
+        Error
+    }
+}
