@@ -3,6 +3,7 @@ namespace TalreLin.Algebra.App
     using Ralvania.Profiles;
     using UniRx;
     using global::Zenject;
+    using UnityEngine.SceneManagement;
 
     /// <summary>
     /// This class represents the application context. It is the service layer. 
@@ -18,6 +19,13 @@ namespace TalreLin.Algebra.App
         public bool CanShowParentArea()
         {
             return true;
+        }
+        /// <summary>
+        /// The parent area of this standalone app is the about screen.
+        /// </summary>
+        public void GoToParentArea()
+        {
+            SceneManager.LoadScene("ScAbout");
         }
         public bool CanShowProfileSessionMenu()
         {
@@ -48,5 +56,7 @@ namespace TalreLin.Algebra.App
         /// Fixed profile created with every instance, independent of any account.
         /// </summary>
         readonly IProfile profile = new Profile("auto", "auto");
+
+        public IProfile Profile => this.profile;
     }
 }

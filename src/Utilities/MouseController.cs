@@ -82,7 +82,7 @@ namespace TalreLin.Algebra.Utilities {
 
         // ========================================================================================    
         public void AdaptToScreen() {
-            if (appStatusManager.screen == AppStatusManager.EScreen.Window) {
+            if (appStatusManager.screen == AppStatusManager.Screen.Window) {
                 m_ThresholdMovement = 12.0f * GUIUtility.AdaptScreenWidthFactor();
             }
             else {

@@ -16,6 +16,9 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
+        /// <summary>Stand-in only: the Resources path an asset was loaded from, for the host to print.</summary>
+        public string ResourcePath => resourcePath;
+
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
         public static bool operator ==(Object a, Object b)

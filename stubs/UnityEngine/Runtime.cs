@@ -5,7 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
@@ -148,9 +150,24 @@ namespace UnityEngine
         public static void Reload() { values = null; }
     }
 
+    /// <summary>Public fields only, as the engine's serializer; properties are left out.</summary>
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
+        static readonly JsonSerializerOptions Options = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver
+            {
+                Modifiers =
+                {
+                    info =>
+                    {
+                        if (info.Kind != JsonTypeInfoKind.Object) { return; }
+                        foreach (var p in info.Properties.Where(p => !(p.AttributeProvider is FieldInfo)).ToList()) { info.Properties.Remove(p); }
+                    }
+                }
+            }
+        };
 
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);

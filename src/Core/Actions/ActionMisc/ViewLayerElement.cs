@@ -30,7 +30,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 
 		private void Awake()
 		{
-			view = GetComponent<View>();
+			this.view = GetComponent<View>();
 			viewLayer.AddElement(this);
 			View view = this.view;
 			view.OnVisibleChange = (System.Action<IView>)System.Delegate.Combine(view.OnVisibleChange, new System.Action<IView>(OnVisibleChange));

@@ -1,0 +1,32 @@
+using Ralvania.Profiles;
+using TalreLin.AccountServices.Storage;
+using TalreLin.Algebra.App.Storage;
+using TalreLin.Algebra.Core.Levels;
+using TalreLin.Algebra.Localization;
+using VALROVIA.Persistence;
+using Zenject;
+
+namespace TalreLin.Algebra.App
+{
+	/// <summary>
+	/// The program-wide bindings (project context): one instance of each service for the whole
+	/// run, and the service layer of this standalone app.
+	/// </summary>
+	public class AppInstaller : MonoInstaller
+	{
+		public override void InstallBindings()
+		{
+			var serviceLayer = new DefaultServiceLayer();
+			AppContextLayerHelper.implementation = serviceLayer;
+
+			Container.Bind<IProfile>().FromInstance(serviceLayer.Profile);
+			Container.Bind<ISerializor<string>>().To<JsonUtilitySerializor>().AsSingle();
+			Container.Bind<AppStatusManager>().AsSingle();
+			Container.Bind<TextManager>().AsSingle();
+			Container.Bind<GamingStatsManager>().AsSingle();
+			Container.Bind<DataStorageManager>().AsSingle();
+			Container.BindInterfacesAndSelfTo<ScreenManager>().AsSingle();
+			Container.BindInterfacesAndSelfTo<LevelBundleManager>().AsSingle();
+		}
+	}
+}
