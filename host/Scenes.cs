@@ -20,10 +20,11 @@ namespace Host
 {
     public static class Scenes
     {
-        static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
+        public static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
         {
             ["Intro"] = Intro,
             ["ScGameExpired"] = GameExpired,
+            ["ScAbout"] = About,
         };
 
         public static IEnumerable<string> Names => Table.Keys;
@@ -124,7 +125,16 @@ namespace Host
             var element = popup.AddComponent<ViewLayerElement>();
             Set(element, "viewLayer", layer);
 
-            // The parent gate: a panel in the middle of the screen, over a full-screen locker.
+            var popUp = AgeGate();
+
+            var menu = Plain("IntroMenu").AddComponent<IntroMenu>();
+            menu.ageGate = popUp;
+            Set(menu, "popupViewLayer", layer);
+        }
+
+        /// <summary>The parent gate: a panel in the middle of the screen, over a full-screen locker.</summary>
+        public static AgeGatePopUp AgeGate()
+        {
             var gate = Plain("AgeGatePopUp");
             gate.transform.localPosition = new Vector3(0, 0, 1);
             gate.AddComponent<Collider>().screenRect = new Rect(262, 184, 500, 400);
@@ -139,9 +149,7 @@ namespace Host
             locker.AddComponent<Collider>().screenRect = new Rect(0, 0, 1024, 768);
             locker.AddComponent<AgeGateLocker>().m_AgeGate = popUp;
 
-            var menu = Plain("IntroMenu").AddComponent<IntroMenu>();
-            menu.ageGate = popUp;
-            Set(menu, "popupViewLayer", layer);
+            return popUp;
         }
 
         static TextMesh GateText(string name, string key, GameObject parent)
@@ -153,6 +161,15 @@ namespace Host
             localizer.Key = key;
             localizer.NbrMaxCharPerLine = 40;
             return go.AddComponent<TextMesh>();
+        }
+
+        static void About()
+        {
+            Texture("Background", "Images/fond/FondIntro", 0, 0, 1024, 768, -1);
+            Texture("Privacy", "Images/Fx/ButAbout", 40, 200, 260, 80);
+            Texture("DBA", "Images/Fx/ButAbout", 40, 320, 260, 80);
+            Texture("Version", null, 40, 660, 500, 60);
+            Plain("AboutMenu").AddComponent<TalreLin.Algebra.Menus.About.AboutMenu>();
         }
 
         static void GameExpired()

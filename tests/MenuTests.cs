@@ -1,0 +1,54 @@
+using Host;
+using TalreLin.Algebra.Menus.AgeGate;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class MenuTests
+    {
+        [Fact]
+        public void AboutOpensItsLinksAndGoesBack()
+        {
+            using (var play = new Play("ScAbout"))
+            {
+                play.Session.Click(170, 240);
+                Assert.Contains("url: https://talrelin.com/privacy-policy", play.Output.ToString());
+                play.Session.Click(170, 360);
+                Assert.Contains("url: https://www.talrelin.com/", play.Output.ToString());
+                Assert.Contains("label \"Version: 1.3.1", play.Show());
+                play.Session.Key(KeyCode.Escape);
+                Assert.Contains("scene: Intro", play.Output.ToString());
+            }
+        }
+
+        [Fact]
+        public void TheGateRunsItsActionAfterAThreeSecondHoldOnly()
+        {
+            Scenes.Table["GateTry"] = () => Scenes.AgeGate();
+            using (var play = new Play("GateTry"))
+            {
+                var gate = Object.FindObjectOfType<AgeGatePopUp>();
+                int runs = 0;
+
+                gate.Open(() => runs++);
+                play.Session.Frames(1);
+                play.Session.Hold(512, 384, 2);
+                Assert.Equal(0, runs);
+                Assert.False(gate.IsOpened);
+
+                gate.Open(() => runs++);
+                play.Session.Frames(1);
+                play.Session.Click(20, 20);
+                Assert.False(gate.IsOpened);
+
+                gate.Open(() => runs++);
+                play.Session.Frames(1);
+                play.Session.Hold(512, 384, 3.2f);
+                Assert.Equal(1, runs);
+                Assert.False(gate.IsOpened);
+            }
+            Scenes.Table.Remove("GateTry");
+        }
+    }
+}
