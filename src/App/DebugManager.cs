@@ -3,7 +3,6 @@ using System.Text;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Hints;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities.Log;
 
 namespace TalreLin.Algebra.App
@@ -22,6 +23,31 @@ namespace TalreLin.Algebra.App
 		public void NotifySelectedOption(string _Option)
 		{
 			logger.Info("SelectedOption {0}", _Option);
+		}
+
+		public void NotifyLevelStart(LevelController _Level)
+		{
+			logger.Info("LevelStart {0}", _Level.levelPrototype.fullName);
+		}
+
+		public void NotifyLevelQuit()
+		{
+			logger.Info("LevelQuit");
+		}
+
+		public void NotifyLevelUndo()
+		{
+			logger.Info("LevelUndo");
+		}
+
+		public void NotifyLevelEnd(LevelResult _Result)
+		{
+			logger.Info("LevelEnd {0} moves, {1} stars", _Result.moveCount, _Result.starCount);
+		}
+
+		public void NotifyLevelReset(LevelResult _Result)
+		{
+			logger.Info("LevelReset");
 		}
 	}
 }

@@ -9,7 +9,6 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Progression;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Tutorials;
-using TalreLin.Algebra.Libs;
 using TalreLin.Algebra.Menus;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Menus.Victory;
@@ -104,7 +103,7 @@ namespace TalreLin.Algebra.Core
 			// Set before anything else so code reached through the single shared reference sees
 			// this screen during setup.
 			instance 				= this;
-			logger.SetLevel(Log.Level.Error);
+			logger.SetLevel(TalreLin.Algebra.Utilities.Log.Level.Error);
 			actionManager 			= new ActionManager();
 			tutorialManager			= new MthTutoMgr();			
 			// The tutorial manager and action manager are passed in here, so both must exist

@@ -41,7 +41,7 @@ namespace TalreLin.Algebra.Core.Equations
         public static string m_DivSign = "_";
         public CardGroupMult()
         {
-            texture = TalreLin.Algebra.Core.CardPrototypeBank.FindTexture("mult");
+            texture = CardPrototypeBank.FindTexture("mult");
             m_LNumDen[0] = new List<Card>();
             m_LNumDen[1] = new List<Card>();
             m_LRect[0] = new List<Rect>();

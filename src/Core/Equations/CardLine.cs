@@ -11,8 +11,8 @@ namespace TalreLin.Algebra.Core.Equations
     /// </summary>
     public class CardLine : Card
     {
-        public Card m_LeftSide = new Card();
-        public Card m_RightSide = new Card();
+        public CardGroupAdd m_LeftSide = new CardGroupAdd();
+        public CardGroupAdd m_RightSide = new CardGroupAdd();
         public string m_EqualSign = " = ";
 
         public CardLine()
@@ -27,9 +27,9 @@ namespace TalreLin.Algebra.Core.Equations
         public override Card Clone()
         {
             CardLine l_toga = new CardLine();
-            l_toga.m_LeftSide = m_LeftSide.Clone();
+            l_toga.m_LeftSide = (CardGroupAdd)m_LeftSide.Clone();
             l_toga.m_LeftSide.parent = l_toga;
-            l_toga.m_RightSide = this.m_RightSide.Clone();
+            l_toga.m_RightSide = (CardGroupAdd)this.m_RightSide.Clone();
             l_toga.m_RightSide.parent = l_toga;
             return l_toga;
         }

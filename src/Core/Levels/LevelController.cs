@@ -55,7 +55,7 @@ namespace TalreLin.Algebra.Core.Levels
 
         // Global 
         public State state = State.Waiting;
-        public readonly CardLineList cardLines = new CardLineList();
+        public readonly CardLineList cardLines = new CardLineList(Vector2.zero);
         public readonly CardGroupDeck cardGroupDeck;
         public readonly List<Card> cards = new List<Card>();
         private readonly List<GameObject> particleXEmitters = new List<GameObject>();

@@ -2,8 +2,6 @@ using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Profile;
-using TalreLin.Algebra.Core.Rules.Strategy;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 

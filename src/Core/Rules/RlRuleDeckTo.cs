@@ -11,6 +11,10 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
+using GeometryUtility = TalreLin.Algebra.Utilities.GeometryUtility;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
+using ActionMisc = TalreLin.Algebra.Core.Actions.ActionMisc;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Rules
 {

@@ -641,7 +641,7 @@ namespace TalreLin.Algebra.Core.Rules
                 if (!rst.m_IsActive) continue;
 
                 Card mcb = rst.m_AssociatedCard;
-                Card mcbGauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
+                CardElementString mcbGauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
 
                 if (mcb.GetType().Equals(typeof(CardGroupMult)))
                 {

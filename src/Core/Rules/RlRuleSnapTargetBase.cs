@@ -55,7 +55,7 @@ namespace TalreLin.Algebra.Core.Rules
             RlSnapMgr.AddSnapTarget(_Rst);
         }
         #region RectFunction
-        public static Rect RightOf(Card _Card, int _decal)
+        public static Rect RightOf(Card _Card, int _decal = 0)
         {
             var R = On(_Card);
             // With _decal 0 the rect sits one width to the right; each unit of _decal moves it
@@ -64,7 +64,7 @@ namespace TalreLin.Algebra.Core.Rules
             R.width *= (1 + 0.5f * _decal);
             return R;
         }
-        public static Rect LeftOf(Card _Card,int _decal)
+        public static Rect LeftOf(Card _Card,int _decal = 0)
         {
             var R = On(_Card);
             R.x -= R.width;
@@ -119,13 +119,16 @@ namespace TalreLin.Algebra.Core.Rules
                         switch (T.m_Orientation)
                         {
                             case RlSnapTarget.Orientation.Left:
+                            case RlSnapTarget.Orientation.CancelLeft:
                                 r.width *= 0.75f;
                                 break;
                             case RlSnapTarget.Orientation.Right:
+                            case RlSnapTarget.Orientation.CancelRight:
                                 r.x += r.width / 4;
                                 r.width *= 0.75f;
                                 break;
                             case RlSnapTarget.Orientation.Under:
+                            case RlSnapTarget.Orientation.CancelTop:
                                 r.y += r.height / 4;
                                 r.height *= 0.75f;
                                 break;

@@ -12,7 +12,6 @@ using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionAppearance;
-using TalreLin.Algebra.Core.Actions.ActionTokenMgr;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Utilities;

@@ -28,7 +28,7 @@ namespace TalreLin.Algebra.Core.Rules
 		RlSnapTarget.Orientation	m_Orientation;
 
 		public enum Orientation 
-		{Complete, Left, Right, Under}
+		{Complete, Left, Right, Under, CancelLeft, CancelRight, CancelTop}
 		
 		public bool					m_IsGauffre 	= false;
 		

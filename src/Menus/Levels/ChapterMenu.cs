@@ -6,9 +6,8 @@ using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Progression;
 using TalreLin.Algebra.Utilities;
-using Kahoot.Profiles;
+using Ralvania.Profiles;
 using TalreLin.LegacyGUIElements;
-using UI.Components;
 using UnityEngine;
 using TalreLin.AccountServices.Profiles;
 using TalreLin.AccountServices.Profiles.Views;
@@ -323,7 +322,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
             var old = GUI.skin;
 
-            GUI.skin.font = GuiManager.Instance.GetFontTitle(2).font;
+            GUI.skin.font = FontManager.Instance.GetFontTitle(2).font;
 
             // Stars are only drawn for islands whose dragon has already been created, so labels
             // appear one by one along with the dragons.
@@ -352,7 +351,7 @@ namespace TalreLin.Algebra.Menus.Levels
                         starsPosition.y = isle2.y + isle2.height;
                         starsPosition.width = starsPosition.height = 200 * GUIUtility.AdaptScreenHeightFactor();
 
-                        string total = Profile.Get("MenuChap.ChapterX", s + 1);
+                        string total = textManager.Get("MenuChap.ChapterX", s + 1);
                         GUI.Label(starsPosition, total);
 
                         starsPosition.y += GUIUtility.MeasureString(total).y * 1.0f;

@@ -7,7 +7,6 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Progression;
 using TalreLin.Algebra.Utilities;
 using TalreLin.LegacyGUIElements;
-using UI.Components;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Zenject;
@@ -267,11 +266,11 @@ namespace TalreLin.Algebra.Menus.Levels
             DrawBackButton();
 
             var old = GUI.skin;
-            guiSkin = GuiManager.Instance.GetFontTitle(2);
-            tutoSkin = GuiManager.Instance.GetFontTuto(2);
+            guiSkin = FontManager.Instance.GetFontTitle(2);
+            tutoSkin = FontManager.Instance.GetFontTuto(2);
             GUI.skin.font = guiSkin.font;
 
-            var title = Profile.Get("MenuLevel.Title");
+            var title = textManager.Get("MenuLevel.Title");
             GUIUtility.DrawTextXCentered(Screen.height - 80 * GUIUtility.AdaptScreenHeightFactor(), title);
 
             GUI.skin = old;

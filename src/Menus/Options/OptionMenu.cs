@@ -326,7 +326,7 @@ namespace TalreLin.Algebra.Menus.Options
             // GUI.color is global, so it is restored for later drawing.
             GUI.color = savedColor;
 
-            if (DebugManager.m_ShowDebug != DebugManager.ShowDebugEnum.DebugDisabled)
+            if (DebugManager.m_ShowDebug != DebugManager.ShowDebugStatus.Nothing)
             {
                 GUI.Label(new Rect(Screen.width - 100, 10, 100, 25), "Debug " + DebugManager.m_ShowDebug);
             }

@@ -14,7 +14,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
 
 		private readonly bool m_IsLeftBoard = true;
 
-		public ActionCardAddToBoard(Card _Card, Vector2 _Where, bool _OnLeftSide, bool _DoMirror)
+		public ActionCardAddToBoard(Card _Card, Vector2 _Where, bool _OnLeftSide, bool _DoMirror = false)
 		{
 			SetCard(_Card);
 			m_Where = _Where;
