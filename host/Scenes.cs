@@ -25,6 +25,7 @@ namespace Host
             ["Intro"] = Intro,
             ["ScGameExpired"] = GameExpired,
             ["ScAbout"] = About,
+            ["ScOption"] = Option,
         };
 
         public static IEnumerable<string> Names => Table.Keys;
@@ -161,6 +162,28 @@ namespace Host
             localizer.Key = key;
             localizer.NbrMaxCharPerLine = 40;
             return go.AddComponent<TextMesh>();
+        }
+
+        static void Option()
+        {
+            Texture("Background", "Images/fond/FondIntro", 0, 0, 1024, 768, -1);
+            Text("LanguageTxt", 80, 60);
+            Text("LanguageVal", 80, 110);
+            Text("ScreenTxt", 80, 200);
+            Text("ScreenVal", 300, 200);
+            Text("LevelDesignTxt", 80, 250);
+            Text("LevelDesignVal", 300, 250);
+            Text("OptionTutoTxt", 80, 300);
+            Text("OptionTutoVal", 300, 300);
+            Text("MusicTxt", 80, 420);
+            Texture("MusicMinus", "Images/Fx/ButMinus", 300, 400, 60, 60);
+            Text("MusicVal", 390, 420);
+            Texture("MusicPlus", "Images/Fx/ButPlus", 450, 400, 60, 60);
+            Text("SoundTxt", 80, 520);
+            Texture("SoundMinus", "Images/Fx/ButMinus", 300, 500, 60, 60);
+            Text("SoundVal", 390, 520);
+            Texture("SoundPlus", "Images/Fx/ButPlus", 450, 500, 60, 60);
+            Plain("OptionMenu").AddComponent<TalreLin.Algebra.Menus.Options.OptionMenu>();
         }
 
         static void About()

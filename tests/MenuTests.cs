@@ -23,6 +23,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AFlagSetsTheLanguageForTheTextsAndTheNextRun()
+        {
+            using (var play = new Play("ScOption"))
+            {
+                Assert.Contains("guitext LanguageVal \"English\"", play.Show());
+                play.Session.Click(535, 90);
+                Assert.Contains("guitext MusicTxt \"Musique\"", play.Show());
+            }
+            using (var play = new Play("ScOption", keepSaves: true))
+            {
+                Assert.Contains("guitext LanguageVal \"Français\"", play.Show());
+                play.Session.Key(KeyCode.Escape);
+                Assert.Contains("scene: Intro", play.Output.ToString());
+            }
+        }
+
+        [Fact]
+        public void TheVolumeStepsByOneWithinZeroAndTen()
+        {
+            using (var play = new Play("ScOption"))
+            {
+                for (int i = 0; i < 4; i++) { play.Session.Click(480, 430); }
+                Assert.Contains("guitext MusicVal \"10\"", play.Show());
+                for (int i = 0; i < 12; i++) { play.Session.Click(330, 530); }
+                Assert.Contains("guitext SoundVal \"0\"", play.Show());
+                play.Session.Click(480, 530);
+                Assert.Contains("guitext SoundVal \"1\"", play.Show());
+            }
+        }
+
+        [Fact]
         public void TheGateRunsItsActionAfterAThreeSecondHoldOnly()
         {
             Scenes.Table["GateTry"] = () => Scenes.AgeGate();

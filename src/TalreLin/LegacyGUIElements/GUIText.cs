@@ -10,7 +10,17 @@ namespace TalreLin.LegacyGUIElements
     {
         public string text = "";
         public Font font;
-        public Material material = new Material(Shader.Find("GUI/Text Shader"));
+        private Material ownMaterial = new Material(Shader.Find("GUI/Text Shader"));
+
+        /// <summary>
+        /// Each text keeps its own copy of the material it is given, so tinting one tints no
+        /// other.
+        /// </summary>
+        public Material material
+        {
+            get { return ownMaterial; }
+            set { ownMaterial = new Material(value.shader) { color = value.color }; }
+        }
 
         private Rect GetScreenRect()
         {
