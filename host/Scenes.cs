@@ -26,7 +26,21 @@ namespace Host
             ["ScGameExpired"] = GameExpired,
             ["ScAbout"] = About,
             ["ScOption"] = Option,
+            ["ScMenuChap"] = ChapterMenu,
+            ["MathPlay"] = Play,
+            // No class in the game drives these scenes: they load with their context only.
+            ["ScHallOfFame"] = () => { },
         };
+
+        static Scenes()
+        {
+            for (int n = 1; n <= 5; n++)
+            {
+                int chapter = n - 1;
+                Table["ScMenuLevel" + n] = () => LevelMenu(chapter);
+                Table["ScVictory" + n] = () => { };
+            }
+        }
 
         public static IEnumerable<string> Names => Table.Keys;
 
@@ -86,6 +100,15 @@ namespace Host
             gt.texture = texture == null ? null : (Texture)Resources.Load(texture);
             gt.color = Color.grey;
             gt.pixelInset = new Rect(x - 512, 384 - y - h, w, h);
+            return gt;
+        }
+
+        /// <summary>A GUITexture whose inset is in screen pixels (origin bottom left): the screen positions it itself.</summary>
+        static GUITexture Absolute(string name, string texture, float w, float h)
+        {
+            var gt = Texture(name, texture, 0, 0, w, h);
+            gt.transform.localPosition = Vector3.zero;
+            gt.pixelInset = new Rect(0, 0, w, h);
             return gt;
         }
 
@@ -162,6 +185,32 @@ namespace Host
             localizer.Key = key;
             localizer.NbrMaxCharPerLine = 40;
             return go.AddComponent<TextMesh>();
+        }
+
+        static void ChapterMenu()
+        {
+            Absolute("Fondall", "Images/fond/Fondall", 3072, 768).transform.localPosition = new Vector3(0, 0, -1);
+            for (int i = 1; i <= 5; i++) { Absolute("ile" + i, "Images/fond/ile", 300, 300); }
+            Plain("ChapterMenu").AddComponent<TalreLin.Algebra.Menus.Levels.ChapterMenu>();
+        }
+
+        static void LevelMenu(int chapter)
+        {
+            Texture("Fond", null, 0, 0, 1024, 768, -1);
+            Plain("LevelMenu").AddComponent<TalreLin.Algebra.Menus.Levels.LevelMenuController>().chapter = chapter;
+        }
+
+        static void Play()
+        {
+            Texture("Fond", null, 0, 0, 1024, 768, -1);
+            Plain("ParticleCaisseSeule").AddComponent<ParticleSystem>();
+            // The win menu's pictures start hidden; it shows them itself.
+            Texture("Appreciation", null, 362, 60, 300, 200).enabled = false;
+            Texture("Etoile1", "Images/Fx/Etoiles/Etoile", 352, 280, 100, 100).enabled = false;
+            Texture("Etoile2", "Images/Fx/Etoiles/Etoile", 462, 260, 100, 100).enabled = false;
+            Texture("Etoile3", "Images/Fx/Etoiles/Etoile", 572, 280, 100, 100).enabled = false;
+            Texture("ButPlay", "Images/Fx/ButPlay", 437, 560, 150, 150).enabled = false;
+            Plain("PlayController").AddComponent<TalreLin.Algebra.Core.PlayController>();
         }
 
         static void Option()

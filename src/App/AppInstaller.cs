@@ -1,8 +1,12 @@
 using Ralvania.Profiles;
 using TalreLin.AccountServices.Storage;
 using TalreLin.Algebra.App.Storage;
+using TalreLin.AccountServices.Profiles.Views;
+using TalreLin.Algebra.Core.EquationDecoder;
+using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Localization;
+using TalreLin.Algebra.Utilities;
 using VALROVIA.Persistence;
 using Zenject;
 
@@ -27,6 +31,13 @@ namespace TalreLin.Algebra.App
 			Container.Bind<DataStorageManager>().AsSingle();
 			Container.BindInterfacesAndSelfTo<ScreenManager>().AsSingle();
 			Container.BindInterfacesAndSelfTo<LevelBundleManager>().AsSingle();
+			Container.BindInterfacesAndSelfTo<CardPrototypeBank>().AsSingle();
+			Container.BindInterfacesAndSelfTo<EquationCardBank>().AsSingle();
+			Container.BindInterfacesAndSelfTo<ChapterBank>().AsSingle();
+			Container.Bind<ChapterManager>().AsSingle();
+			Container.Bind<LevelBank>().AsSingle();
+			Container.Bind<MouseController>().AsSingle();
+			Container.Bind<ProfileAvatarBundle>().AsSingle();
 		}
 	}
 }

@@ -19,6 +19,7 @@ namespace TalreLin.Algebra.Utilities
 
 			_Tex = new Texture2D(2, 2);
 			_Tex.LoadImage(lAsset.bytes);
+			_Tex.name = _Path;
 		}
 
 		/// <summary>

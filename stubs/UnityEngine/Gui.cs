@@ -74,7 +74,7 @@ namespace UnityEngine
             string extra = (color != Color.white ? $" color {color}" : "") + (rotation != 0 ? $" rotated {rotation:F0}" : "");
             return kind == "label"
                 ? $"label \"{text}\" at {where} size {fontSize}{extra}"
-                : $"texture {texture?.resourcePath ?? texture?.name ?? "(generated)"} at {where}{extra}";
+                : $"texture {texture?.resourcePath ?? (string.IsNullOrEmpty(texture?.name) ? "(generated)" : texture.name)} at {where}{extra}";
         }
     }
 
