@@ -99,8 +99,9 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text) { Record("label", position, text, null, skin.label); }
         public static void Label(Rect position, string text, GUIStyle style) { Record("label", position, text, null, style); }
-        public static void DrawTexture(Rect position, Texture image) { Record("texture", position, null, image, null); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("texture", position, null, image, null); }
+        /// <summary>A null texture draws nothing (the engine only warns).</summary>
+        public static void DrawTexture(Rect position, Texture image) { if (image != null) { Record("texture", position, null, image, null); } }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image); }
     }
 
     public static class GUIUtility

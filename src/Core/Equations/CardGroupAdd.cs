@@ -72,6 +72,15 @@ namespace TalreLin.Algebra.Core.Equations
         }
 
         /// <summary>
+        /// A product draws its factors with DrawCardOnly, so a sum inside a product draws itself
+        /// whole there.
+        /// </summary>
+        public override void DrawCardOnly(Vector2 _where, Vector2 _zoom)
+        {
+            DrawCard(_where, _zoom);
+        }
+
+        /// <summary>
         /// Text output: no sign before a leading positive term, " - " before every negative term,
         /// including the first.
         /// </summary>

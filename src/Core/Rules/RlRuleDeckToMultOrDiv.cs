@@ -507,7 +507,6 @@ namespace TalreLin.Algebra.Core.Rules
             m_CardStart.isPhantom = false;
             m_LNonAutoCardDone.Clear();
             AddTheCardToBoard();
-            MarkGauffre();
             // Targets are saved before leaving, because ShowSolution and guided mode need them
             // after m_LSnapTarget has been pruned.
             RlSnapTarget.CopyList(ref m_LNonAutoSnapTarget, m_LSnapTarget);
@@ -521,7 +520,9 @@ namespace TalreLin.Algebra.Core.Rules
             else
             {
                 // In manual mode the rule stays active so the player can drop the card on each
-                // remaining term.
+                // remaining term, each marked by a target card; the automatic mode fills the terms
+                // itself and needs no target card.
+                MarkGauffre();
                 RlRuleMgr.instance.SetNonAutoMode(this);
                 m_IsNonAutoFinished = false;
             }
