@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,10 @@ namespace Tests
         }
 
         public T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
+
+        /// <summary>A service of the profile's context (progression, storage).</summary>
+        public T ResolveProfile<T>() =>
+            UnityEngine.Object.FindObjectsOfType<SceneContext>().First(c => c.ContractNames.Contains("Profile")).Container.Resolve<T>();
 
         public string Show() => Session.Show();
 

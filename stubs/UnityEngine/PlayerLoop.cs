@@ -220,8 +220,7 @@ namespace UnityEngine
             hover = pressed = null;
             Time.frameCount = 0;
             Time.time = Time.fixedTime = 0;
-            Input.SetPointer(0, 0, false);
-            Input.EndFrame();
+            Input.Reset();
         }
     }
 }

@@ -60,6 +60,13 @@ namespace UnityEngine
             wasHeld = held;
         }
 
+        internal static void Reset()
+        {
+            SetPointer(0, 0, false);
+            wasHeld = false;
+            EndFrame();
+        }
+
         internal static void EndFrame()
         {
             pendingDown = pendingUp = false;

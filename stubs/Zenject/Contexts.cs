@@ -110,7 +110,7 @@ namespace Zenject
         void OnDestroy()
         {
             PlayerLoop.Updated -= Tick;
-            ProjectContext.Instance.Container.Resolve<SceneContextRegistry>().Remove(this);
+            if (ProjectContext.HasInstance) { ProjectContext.Instance.Container.Resolve<SceneContextRegistry>().Remove(this); }
             Container.Dispose();
         }
     }
