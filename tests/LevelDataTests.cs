@@ -78,7 +78,7 @@ namespace Tests
         {
             using (var play = new Play("ScMenuChap"))
             {
-                play.Resolve<AppStatusManager>().ToggleShowTutorial();
+                play.TutorialsOff();
                 play.StartLevel(chapter, levelId);
                 play.Play(moves);
                 Assert.Equal(Levels.Level.levelPrototype.bestCountPossible, Levels.Moves);

@@ -22,6 +22,12 @@ namespace Tests
             play.Session.Wait(2);
         }
 
+        public static void TutorialsOff(this Play play)
+        {
+            var status = play.Resolve<AppStatusManager>();
+            if (status.GetShowTutorial()) { status.ToggleShowTutorial(); }
+        }
+
         public static LevelController Level => LevelController.Instance;
 
         /// <summary>The equation as text: "x+3=5"; a product reads "2*x", a denominator "/2".</summary>

@@ -1,6 +1,5 @@
 using TalreLin.AccountServices.Storage;
 using TalreLin.Algebra.Core.Progression;
-using TalreLin.Algebra.Menus.Levels;
 using Xunit;
 
 namespace Tests
@@ -36,8 +35,6 @@ namespace Tests
                 progression.Save();
                 play.Resolve<DataStorageManager>().PersistChanges();
             }
-            // The island shown last is remembered for the run; this run starts on the first.
-            ChapterMenu.SetCurrentIsland("AppStore", 0);
             using (var play = new Play("ScMenuChap", keepSaves: true))
             {
                 play.Session.Click(512, 384);

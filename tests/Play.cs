@@ -20,6 +20,8 @@ namespace Tests
         public Play(string scene, bool keepSaves = false)
         {
             if (!keepSaves && Directory.Exists(Application.persistentDataPath)) { Directory.Delete(Application.persistentDataPath, true); }
+            // A new run starts with no island remembered, as a new process would.
+            TalreLin.Algebra.Menus.Levels.ChapterMenu.SetCurrentIsland("AppStore", 0);
             Session = new Session(Output, Errors);
             Session.Start(scene);
         }

@@ -10,7 +10,7 @@ namespace Tests
         static Play Level(int chapter, string levelId, string moves)
         {
             var play = new Play("ScMenuChap");
-            play.Resolve<AppStatusManager>().ToggleShowTutorial();
+            play.TutorialsOff();
             play.StartLevel(chapter, levelId);
             if (moves != "") { play.Play(moves); }
             return play;
