@@ -13,6 +13,7 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.LegacyGUIElements;
 using UnityEngine;
 using valrovia.ViewSystem;
+using TalreLin.Zenject.SceneContextHierarchy;
 using Zenject;
 using GUITexture = TalreLin.LegacyGUIElements.GUITexture;
 
@@ -49,6 +50,7 @@ namespace Host
         {
             PlayerLoop.Reset();
             PlayerPrefs.Reload();
+            PreviewLabs.PlayerPrefs.Reload();
             ProjectContext.InstallerTypes.Clear();
             ProjectContext.InstallerTypes.Add(typeof(AppInstaller));
             PlayerLoop.SceneBuilder = Build;
@@ -59,6 +61,7 @@ namespace Host
             if (!ProfileContext.Instance) { Profile(); }
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
             context.ParentContractNames.Add("Profile");
+            context.Installers.Add(context.gameObject.AddComponent<SceneContextLoaderInstaller>());
             new GameObject("Camera").AddComponent<Camera>();
             if (Table.TryGetValue(name, out var build)) { build(); }
             else { throw new ArgumentException("no scene named " + name); }

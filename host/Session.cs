@@ -119,6 +119,26 @@ namespace Host
             return text.ToString();
         }
 
+        /// <summary>
+        /// Runs a modal command of the game by its class name, as the outside modal system would,
+        /// letting frames pass until it completes.
+        /// </summary>
+        public void Command(string name)
+        {
+            var type = typeof(TalreLin.Algebra.App.AppInstaller).Assembly.GetTypes()
+                .FirstOrDefault(t => t.Name == name && typeof(TalreLin.Commands.CommandScriptableObject).IsAssignableFrom(t));
+            if (type == null)
+            {
+                output.WriteLine("unknown command: " + name);
+                return;
+            }
+            var command = (TalreLin.Commands.CommandScriptableObject)ScriptableObject.CreateInstance(type);
+            var task = command.Execute();
+            for (int i = 0; i < 600 && !task.IsCompleted && !Quit; i++) { Frames(1); }
+            output.WriteLine("command done: " + name);
+            Frames(3);
+        }
+
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         /// <summary>Runs one typed command; false when the run is over.</summary>
@@ -134,6 +154,7 @@ namespace Host
                 case "key": Key(Enum.Parse<KeyCode>(words[1], true)); break;
                 case "wait": Wait(Number(words[1])); break;
                 case "show": output.Write(Show()); break;
+                case "command": Command(words[1]); break;
                 case "quit":
                     PlayerLoop.Quit();
                     return false;

@@ -3,7 +3,7 @@ using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Transitions;
 using TalreLin.Commands;
 using TalreLin.Zenject.SceneContextHierarchy;
-using Kahoot.Family;
+using Family;
 using System;
 using System.Threading;
 using UnityEngine;
@@ -21,7 +21,7 @@ public class BeforeShowUIModalCommand : CommandScriptableObject
         Debug.Log("BeforeShowUIModalCommand");
         IntroMenu.DisableGUI = true;
         // In the family area, input stays blocked but no scene change happens.
-        if (SceneManager.GetActiveScene().IsKahootFamilyScene())
+        if (SceneManager.GetActiveScene().IsFamilyScene())
         {
             return;
         }

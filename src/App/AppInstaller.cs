@@ -6,6 +6,7 @@ using TalreLin.Algebra.Core.EquationDecoder;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Localization;
+using TalreLin.Algebra.Storage;
 using TalreLin.Algebra.Utilities;
 using VALROVIA.Persistence;
 using Zenject;
@@ -20,6 +21,10 @@ namespace TalreLin.Algebra.App
 	{
 		public override void InstallBindings()
 		{
+			// The settings and progress of the old version move into the save files before
+			// anything reads them.
+			new PlayerPrefToFileMigrator().TryMigrate();
+
 			var serviceLayer = new DefaultServiceLayer();
 			AppContextLayerHelper.implementation = serviceLayer;
 

@@ -35,7 +35,7 @@ namespace TalreLin.Algebra.Storage
             var defaultValueInt = defaultValue ? 1 : 0;
 
             // Only a stored 1 counts as true; any other integer reads as false.
-            return PlayerPrefs.GetInt(key, defaultValueInt) == 1;
+            return PreviewLabs.PlayerPrefs.GetInt(key, defaultValueInt) == 1;
         }
 
         private static float GetPercentPref(string key, float percentValue)
@@ -44,7 +44,7 @@ namespace TalreLin.Algebra.Storage
             // as 0.75; fractions below one percent are truncated.
             var defaultValue = (int)(percentValue * 100);
 
-            var percentAsInt = PlayerPrefs.GetInt(key, defaultValue);
+            var percentAsInt = PreviewLabs.PlayerPrefs.GetInt(key, defaultValue);
 
             return 0.01f * percentAsInt;
         }

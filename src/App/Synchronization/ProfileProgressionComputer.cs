@@ -1,6 +1,5 @@
 namespace TalreLin.Algebra.App.Synchronization
 {
-    using TalreLin.Algebra.Core.Diagnostics;
     using TalreLin.Algebra.Core.Progression;
     using VALROVIA.Persistence;
 

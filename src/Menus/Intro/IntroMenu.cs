@@ -33,6 +33,11 @@ namespace TalreLin.Algebra.Menus.Intro
 
 		public bool						MouseWasUp = true;
 
+		/// <summary>
+		/// Set while an outside modal screen is shown over the menu, whose clicks then do nothing.
+		/// </summary>
+		public static bool						DisableGUI;
+
 		private ActionFirstPage					firstPageAction;
 
 		public void Start()
@@ -98,7 +103,7 @@ namespace TalreLin.Algebra.Menus.Intro
 		private void HandleClicks()
 		{
 			// A visible popup layer takes all input, so no menu button reacts under it.
-			if ( popupViewLayer != null 
+			if ( DisableGUI || popupViewLayer != null 
 			     && popupViewLayer.IsVisible )
 			{
 				return;
