@@ -24,6 +24,11 @@ namespace TalreLin.Algebra.Menus
 		[Inject]
 		protected TextManager textManager;
 
+		/// <summary>
+		/// The camera that draws the popup views over the menu, when the scene has one.
+		/// </summary>
+		public Camera popupCamera;
+
 		protected readonly Logger logger;
 		protected Rect backButtonRect;
 
@@ -40,19 +45,6 @@ namespace TalreLin.Algebra.Menus
 		protected TextManager ap => textManager;
 		protected FontManager fontManager => FontManager.Instance;
 		protected FontManager aq => FontManager.Instance;
-
-		/// <summary>
-		/// The camera named "PopupCamera", which draws the popup views over the menu; null when
-		/// the scene has none.
-		/// </summary>
-		protected Camera popupCamera
-		{
-			get
-			{
-				GameObject lGo = GameObject.Find("PopupCamera");
-				return lGo != null ? lGo.GetComponent<Camera>() : null;
-			}
-		}
 
 		/// <summary>
 		/// A null scene draws the button but leaves the back action to the caller.

@@ -102,7 +102,8 @@ namespace TalreLin.Algebra.Menus.Intro
 		
 		private void HandleClicks()
 		{
-			// A visible popup layer takes all input, so no menu button reacts under it.
+			// An outside modal screen or a visible popup layer takes all input, so no menu button
+			// reacts under it.
 			if ( DisableGUI || popupViewLayer != null 
 			     && popupViewLayer.IsVisible )
 			{
