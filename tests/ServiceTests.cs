@@ -112,6 +112,7 @@ namespace Tests
                 play.Session.Key(KeyCode.D);
                 Assert.Contains("Rule: ", play.Show());
                 Assert.Contains("DeckToAdd Drag", play.Show());
+                Assert.Contains("label \"Evt: ", play.Show());
                 play.Session.Key(KeyCode.D);
                 play.Session.Key(KeyCode.D);
                 Assert.DoesNotContain("Rule: ", play.Show());

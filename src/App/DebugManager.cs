@@ -67,8 +67,7 @@ namespace TalreLin.Algebra.App
 		static string m_LastExceptionAsString;
 		static string m_BlockedInputID;
 		/// <summary>
-		/// This queue is drawn and cleared but nothing shown here ever adds to it, so it stays
-		/// empty unless other code fills it.
+		/// The last mouse events the controller registered, drawn by the overlay.
 		/// </summary>
 		static readonly Queue<MouseController.Evt> m_LastMouseEvents = new Queue<MouseController.Evt>();
 		static readonly Queue<MouseController.Evt> m_LastMouseAfterFirstUpEvents = new Queue<MouseController.Evt>();
@@ -101,6 +100,10 @@ namespace TalreLin.Algebra.App
 
 		public static void RegisterTouch( MouseController.Evt _Evt )
 		{
+			// The controller reuses its event every frame, so a copy is kept.
+			MouseController.Evt lEvt = _Evt.Clone();
+			QueueWithMax( m_LastMouseEvents, lEvt, m_MaxMouseEvents );
+			RecordClick( lEvt );
 		}
 
 		public static void RecordLastMovedCardPosition( Card _Card )
