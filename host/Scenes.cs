@@ -49,7 +49,6 @@ namespace Host
         public static void Install()
         {
             PlayerLoop.Reset();
-            PlayerPrefs.Reload();
             PreviewLabs.PlayerPrefs.Reload();
             ProjectContext.InstallerTypes.Clear();
             ProjectContext.InstallerTypes.Add(typeof(AppInstaller));

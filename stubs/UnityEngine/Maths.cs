@@ -155,9 +155,8 @@ namespace UnityEngine
     /// <summary>Seeded, so runs repeat; the game uses it for visual jitter only.</summary>
     public static class Random
     {
-        static System.Random generator = new System.Random(1);
+        static readonly System.Random generator = new System.Random(1);
 
-        public static void InitState(int seed) { generator = new System.Random(seed); }
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
     }

@@ -171,7 +171,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -194,7 +193,6 @@ namespace UnityEngine
         public Transform parent { get; private set; }
         public bool hasChanged { get; set; } = true;
         public Vector3 forward => Vector3.forward;
-        public int childCount => children.Count;
 
         public Vector3 localPosition { get => local; set { local = value; hasChanged = true; } }
         public Vector3 localScale { get => scale; set { scale = value; hasChanged = true; } }
@@ -213,8 +211,6 @@ namespace UnityEngine
             newParent?.children.Add(this);
             hasChanged = true;
         }
-
-        public Transform GetChild(int index) => children[index];
     }
 
     /// <summary>
@@ -225,7 +221,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera current;
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault();
         public bool orthographic = true;
         public float nearClipPlane = 0.3f;
         public float fieldOfView = 60;

@@ -270,10 +270,8 @@ namespace UnityEngine.SceneManagement
 
         internal static IEnumerable<SceneData> Loaded => loaded;
         internal static SceneData TargetScene => opening ?? active ?? dontDestroy;
-        public static int sceneCount => loaded.Count;
 
         public static Scene GetActiveScene() => new Scene { data = active };
-        public static Scene GetSceneAt(int index) => new Scene { data = loaded[index] };
         public static Scene GetSceneByName(string name) => new Scene { data = loaded.FirstOrDefault(s => s.name == name) };
 
         public static bool SetActiveScene(Scene scene)

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's runtime services: Time (a fixed 1/60 s frame, a 0.02 s fixed
-// step), Input (driven by the host), Screen, Application, Debug (captured), PlayerPrefs (kept in a
-// file), JsonUtility (public fields through System.Text.Json) and the attributes the game writes.
+// step), Input (driven by the host), Screen, Application, Debug (captured), JsonUtility (public
+// fields through System.Text.Json) and the attributes the game writes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches => new Touch[0];
-        public static int touchCount => 0;
 
         /// <summary>Host: where the pointer is (pixels, origin bottom left) and whether the button is held.</summary>
         public static void SetPointer(float x, float y, bool pressed)
@@ -76,8 +75,6 @@ namespace UnityEngine
         public static bool GetButtonDown(string button) => button == "Fire1" && pendingDown;
         public static bool GetButtonUp(string button) => button == "Fire1" && pendingUp;
         public static bool GetButton(string button) => button == "Fire1" && held;
-        public static bool GetMouseButtonDown(int button) => button == 0 && pendingDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && pendingUp;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
     }
 
@@ -115,46 +112,9 @@ namespace UnityEngine
         public static event Action<string, bool> Logged;
 
         public static void Log(object message) { Logged?.Invoke(message?.ToString(), false); }
-        public static void LogWarning(object message) { Logged?.Invoke(message?.ToString(), false); }
         public static void LogError(object message) { Logged?.Invoke(message?.ToString(), true); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e) { LogError(e.ToString()); }
-    }
-
-    /// <summary>Kept in a JSON file in the persistent data folder, written on Save.</summary>
-    public static class PlayerPrefs
-    {
-        static Dictionary<string, JsonElement> values;
-
-        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-
-        static Dictionary<string, JsonElement> Values()
-        {
-            values ??= File.Exists(FilePath)
-                ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath))
-                : new Dictionary<string, JsonElement>();
-            return values;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Values().TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : defaultValue;
-
-        public static string GetString(string key, string defaultValue = "") =>
-            Values().TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-
-        public static void SetInt(string key, int value) { Values()[key] = JsonSerializer.SerializeToElement(value); }
-        public static void SetString(string key, string value) { Values()[key] = JsonSerializer.SerializeToElement(value); }
-        public static bool HasKey(string key) => Values().ContainsKey(key);
-        public static void DeleteKey(string key) { Values().Remove(key); }
-
-        public static void Save()
-        {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values()));
-        }
-
-        /// <summary>Forgets what was read, so the file is read again (a new start of the program).</summary>
-        public static void Reload() { values = null; }
     }
 
     /// <summary>Public fields only, as the engine's serializer; properties are left out.</summary>
@@ -178,7 +138,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
-        public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, Options);
     }
 
     [AttributeUsage(AttributeTargets.Field)]
