@@ -14,7 +14,7 @@ namespace UnityEngine
         public virtual int height { get; protected set; }
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture2D : Texture
     {
@@ -81,7 +81,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; internal set; }
     }
 
     /// <summary>Records what it plays so the host can print it.</summary>
@@ -132,7 +131,7 @@ namespace UnityEngine
                     asset = tex;
                     break;
                 case ".wav":
-                    asset = new AudioClip { length = Math.Max(0, new FileInfo(file).Length - 44) / 88200f };
+                    asset = new AudioClip();
                     break;
                 case ".bytes":
                     asset = new TextAsset("") { data = File.ReadAllBytes(file) };

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
-        public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
 
         public void Normalize()
         {
@@ -77,8 +76,6 @@ namespace UnityEngine
         public float xMax => x + width;
         public float yMax => y + height;
         public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public Vector2 position => new Vector2(x, y);
-        public Vector2 size => new Vector2(width, height);
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
@@ -158,6 +155,5 @@ namespace UnityEngine
         static readonly System.Random generator = new System.Random(1);
 
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
-        public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
     }
 }

@@ -42,7 +42,6 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object target) { PlayerLoop.Destroy(target); }
-        public static void DestroyImmediate(Object target) { PlayerLoop.Destroy(target); }
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -66,7 +65,6 @@ namespace UnityEngine
         bool activeSelfValue = true;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
@@ -121,7 +119,7 @@ namespace UnityEngine
 
         internal GameObject Clone()
         {
-            var copy = new GameObject(name + "(Clone)") { layer = layer, tag = tag };
+            var copy = new GameObject(name + "(Clone)") { layer = layer };
             copy.activeSelfValue = activeSelfValue;
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localScale = transform.localScale;
@@ -157,7 +155,6 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag => owner.tag;
         public T GetComponent<T>() => owner.GetComponent<T>();
 
         public T[] GetComponentsInChildren<T>()

@@ -14,30 +14,19 @@ namespace TalreLin.Algebra.Core.Tutorials
 		private readonly List<ActionBase> m_Items = new List<ActionBase>();
 
 		/// <summary>
-		/// _Angle turns the text, in degrees.
+		/// _Angle turns the text, in degrees. Every caller shows its items at once (no delay), so
+		/// _Delay is not used.
 		/// </summary>
 		public void AddText(string _TextKey, Vector2 _Pos, float _Angle, FontManager.Type _Font, int _Size, float _Delay = 0f)
 		{
 			var lText = new ActionShowText(_Pos, _Font, _Size, _TextKey, m_TimeLength);
 			lText.m_TexteAlpha = _Angle;
-			m_Items.Add(Delayed(lText, _Delay));
+			m_Items.Add(lText);
 		}
 
 		public void AddArrow(Vector2 _Pos, string _TexturePath, float _Delay = 0f)
 		{
-			m_Items.Add(Delayed(new ActionShowTexture(_Pos, Vector2.one, (Texture2D)Resources.Load(_TexturePath), m_TimeLength), _Delay));
-		}
-
-		private static ActionBase Delayed(ActionBase _Action, float _Delay)
-		{
-			if (_Delay <= 0f)
-			{
-				return _Action;
-			}
-			var lSerie = new ActionSerie();
-			lSerie.AddAction(new ActionWait(_Delay));
-			lSerie.AddAction(_Action);
-			return lSerie;
+			m_Items.Add(new ActionShowTexture(_Pos, Vector2.one, (Texture2D)Resources.Load(_TexturePath), m_TimeLength));
 		}
 
 		public void Clear()
