@@ -6,13 +6,14 @@ namespace Tests
     public class StartTests
     {
         [Fact]
-        public void TheIntroLeadsToTheExpiredScreenWithTheStopDate()
+        public void TheIntroLeadsToTheExpiredScreenWithTheStopDateAndNoError()
         {
             using (var play = new Play("Intro"))
             {
                 var screen = play.Show();
                 Assert.StartsWith("scene ScGameExpired", screen);
                 Assert.Contains("guitext StopDate \"" + AppStatusManager.StopDate.ToString("D") + "\"", screen);
+                Assert.Equal("", play.Errors.ToString());
             }
         }
 

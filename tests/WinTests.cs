@@ -46,6 +46,7 @@ namespace Tests
             using (var play = Won(0, "01", moves))
             {
                 Assert.Equal(stars, PlayController.instance.levelResult.starCount);
+                Assert.Contains("guitexture Appreciation images/APRECIATIONS/M0", play.Show());
             }
         }
 

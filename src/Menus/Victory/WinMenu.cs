@@ -242,6 +242,7 @@ namespace TalreLin.Algebra.Menus.Victory
                 // Draw the ButPlay
                 m_ButPlay.GetComponent<GUITexture>().enabled = true;
                 ActionFirstPage.DrawButtonText(m_ButPlay, "Win.PlayNext", ActionFirstPage.TextAlignment.Centered, 0); //Bouton Play
+                SetAppreciation();
 
                 GUI.skin = saveGUIskin;
             }
