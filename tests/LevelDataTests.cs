@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using MiniJSON;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core;
 using TalreLin.Algebra.Core.EquationDecoder;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -47,6 +50,7 @@ namespace Tests
         [InlineData("div(KeyT,N4T)", "(x/4)")]
         [InlineData("-N3T", "-3")]
         [InlineData("div(mult(N2T,C1T),N3T)", "(2*a/3)")]
+        [InlineData("div(KeyT)", "?")]
         public void CardTextDecodesIntoItsCards(string text, string expected)
         {
             using (var play = new Play("ScMenuChap"))
@@ -54,6 +58,38 @@ namespace Tests
                 bool positive = true;
                 var card = play.Resolve<EquationCardBank>().Decode(ref positive, text);
                 Assert.Equal(expected, Levels.Text(card));
+            }
+        }
+
+        [Fact]
+        public void ALevelWithNoTimerLoadsWithItsTimerOff()
+        {
+            using (var play = new Play("ScMenuChap"))
+            {
+                var chapter = (IDictionary<string, object>)Json.Deserialize(((TextAsset)Resources.Load("LevelAppStore/Chapter1")).text);
+                var level = (IDictionary<string, object>)((IDictionary<string, object>)((List<object>)chapter["levels"])[0])["config"];
+                level.Remove("timer");
+                Assert.False(LevelPrototype.BuildFromJson(level, "Chapter1", "01", play.Resolve<EquationCardBank>()).timer.inUse);
+            }
+        }
+
+        [Fact]
+        public void ProductsCompareFoldAndResetTheirFactors()
+        {
+            using (var play = new Play("ScMenuChap"))
+            {
+                Card Decode(string text) { bool positive = true; return play.Resolve<EquationCardBank>().Decode(ref positive, text); }
+                Assert.Equal(Card.ComparedAbsoluteValue.SameSign, Decode("mult(C1T,C1T)").CompareAbsoluteValue(Decode("mult(C1T,C1T)")));
+                Assert.Equal(Card.ComparedAbsoluteValue.DifferentValue, Decode("div(C1T,N2T)").CompareAbsoluteValue(Decode("C1T")));
+                Assert.False(Decode("mult(N2T,C1T)").IsSameValue(Decode("C1T")));
+                var product = Decode("mult(N2T,-N3T)");
+                product.ComputeNumbers();
+                Assert.Equal("(-6)", Levels.Text(product));
+                var nested = (CardGroup)Decode("mult(N2T,add(C1T,KeyT))");
+                var grandchild = ((CardGroup)nested.elements[1].card).elements[0].card;
+                grandchild.localRect.x = 5;
+                CardFunc.SetChildTo0(nested);
+                Assert.Equal(0, grandchild.localRect.x);
             }
         }
 

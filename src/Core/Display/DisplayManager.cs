@@ -47,7 +47,7 @@ namespace TalreLin.Algebra.Core.Display
 
                 if (rect.x + rect.width > board.x + board.width)
                 {
-                    influenceRight += 3f * (rect.x + rect.width - board.x - board.width - 5);
+                    influenceRight += 3f * (rect.x + rect.width - board.x - board.width + 5);
                 }
             }
 
@@ -60,7 +60,7 @@ namespace TalreLin.Algebra.Core.Display
 
                 if (rect.y + rect.height > board.y + board.height)
                 {
-                    influenceBottom += 3f * (rect.y + rect.height - board.y - board.height - 5);
+                    influenceBottom += 3f * (rect.y + rect.height - board.y - board.height + 5);
                 }
             }
 
@@ -90,9 +90,8 @@ namespace TalreLin.Algebra.Core.Display
 
             private void AddCardInfluenceY(ref float InterTop, ref float InterBottom, Rect _Neighbour, bool _IsAfterInList)
             {
-                // The tie test here compares x centres, not y centres, and inverts isAfterInList
-                // compared with the X version.
-                if ((rect.y + rect.height / 2.0f < _Neighbour.y + _Neighbour.height / 2.0f) || ((rect.x + (rect.width / 2.0f) == _Neighbour.x + (_Neighbour.width / 2.0f)) && !_IsAfterInList))
+                // The tie test inverts isAfterInList compared with the X version.
+                if ((rect.y + rect.height / 2.0f < _Neighbour.y + _Neighbour.height / 2.0f) || ((rect.y + (rect.height / 2.0f) == _Neighbour.y + (_Neighbour.height / 2.0f)) && !_IsAfterInList))
                 {
                     float trueInter = (rect.y + rect.height) - (_Neighbour.y) + cardMinGap;
                     if (trueInter > 0.0f)

@@ -151,9 +151,9 @@ namespace TalreLin.Algebra.Core.EquationDecoder
 
         /// <summary>
         /// The second parameter becomes the divisor, marked by positive = false. A count other than
-        /// 2 is only logged, so fewer than 2 params makes the index access throw.
+        /// 2 is logged; fewer than 2 params give the empty Card of bad input.
         /// </summary>
-        private static CardGroupMult DecodeDiv(this EquationCardBank equationCardBank, string _inside)
+        private static Card DecodeDiv(this EquationCardBank equationCardBank, string _inside)
         {
             CardGroupMult l_Card = new CardGroupMult();
 
@@ -161,6 +161,8 @@ namespace TalreLin.Algebra.Core.EquationDecoder
 
             if (Params.Count != 2)
                 m_Logger.Error("Div a {0} Params", Params.Count);
+            if (Params.Count < 2)
+                return new Card();
 
             bool l_IsPositiv = false;
 

@@ -61,7 +61,7 @@ namespace TalreLin.Algebra.Core.Equations {
             }
             this.texture = prototype.GetTexture(this.isRecto);
             if (this.texture == null) {
-                prototype.GetTexture(this.isRecto);
+                this.texture = prototype.GetTexture(this.isRecto);
             }
             this.offsetX = prototype.offsetX;
             this.offsetY = prototype.offsetY;

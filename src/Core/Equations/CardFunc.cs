@@ -228,15 +228,14 @@ namespace TalreLin.Algebra.Core.Equations {
         }
 
         /// <summary>
-        /// Zeroes the local position of every descendant of _mcb, but not _mcb itself. Works by
-        /// mutual recursion with SetLocalTo0.
+        /// Zeroes the local position of every descendant of _mcb, but not _mcb itself.
         /// </summary>
         public static void SetChildTo0(Card _mcb) {
             if (_mcb.IsAGroup()) {
                 foreach (CardGroup.EquationGroupElement current in ((CardGroup)_mcb).elements) {
                     current.card.localRect.x = 0f;
                     current.card.localRect.y = 0f;
-                    SetLocalTo0(current.card);
+                    SetChildTo0(current.card);
                 }
             }
         }

@@ -559,7 +559,7 @@ namespace TalreLin.Algebra.Core.Equations
             {
                 l_Where = position;
                 l_Where.x += (l_Full.x - l_PosDen.x) / 2;
-                l_Where.y += l_PosDen.y + 5;
+                l_Where.y += l_PosNum.y + 5;
                 DrawALineOfNumber(false, l_Where, font, color, depth);
                 // The bar is 2 px tall and sits 5 px above the denominator line, inside the 5 px
                 // gap added to the height.
@@ -632,9 +632,9 @@ namespace TalreLin.Algebra.Core.Equations
             {
                 return true;
             }
-            CardGroupMult l_cgm = (CardGroupMult)card;
+            CardGroupMult l_cgm = card as CardGroupMult;
 
-            if (l_cgm.CountPositiv() != this.CountPositiv())
+            if (l_cgm == null || l_cgm.CountPositiv() != this.CountPositiv())
             {
                 return false;
             }
@@ -670,11 +670,11 @@ namespace TalreLin.Algebra.Core.Equations
 
 
 
-                // Any non-unit card in the denominator makes the method return SameSign straight
-                // away.
+                // Any non-unit card in the denominator makes the quotient differ from a single
+                // card.
                 if (item.positive == false)
                 {
-                    return Card.ComparedAbsoluteValue.SameSign;
+                    return Card.ComparedAbsoluteValue.DifferentValue;
                 }
                 Card.ComparedAbsoluteValue l_res = item.card.CompareAbsoluteValue(_src);
                 if (l_res == Card.ComparedAbsoluteValue.DifferentValue)
@@ -743,8 +743,8 @@ namespace TalreLin.Algebra.Core.Equations
                 }
 
                 l_trueFound = false;
-                // The loop does not stop at the first match, so one element of _src can mark and
-                // count several equal elements of this.
+                // The loop stops at the first match, so each element of _src marks one element of
+                // this.
                 for (int i = 0; i < elements.Count; i++)
                 {
 
@@ -762,6 +762,7 @@ namespace TalreLin.Algebra.Core.Equations
                                     l_count++;
                                 }
                                 m_LIdenticTrue[i] = true;
+                                break;
                             }
                         }
                     }
@@ -840,8 +841,8 @@ namespace TalreLin.Algebra.Core.Equations
         }
         /// <summary>
         /// Folds all number factors into one: numerator values multiply and denominator values
-        /// divide, e.g. 6 over 3 gives 2. The result is stored as its absolute value, and a
-        /// negative product puts it in the denominator. A folded value of exactly 1 adds no card. A
+        /// divide, e.g. 6 over 3 gives 2. The result is stored with its sign in the numerator, e.g.
+        /// 2 times -3 gives -6. A folded value of exactly 1 adds no card. A
         /// 0 in the denominator divides by zero and yields an infinite float with no error.
         /// </summary>
         public override void ComputeNumbers()
@@ -878,8 +879,8 @@ namespace TalreLin.Algebra.Core.Equations
             if (l_nbMul != 1)
             {
                 EquationGroupElement l_eToga = new EquationGroupElement();
-                l_eToga.card = new CardElementNumber(Math.Abs(l_nbMul), l_cardtype);
-                l_eToga.positive = (l_nbMul > 0);
+                l_eToga.card = new CardElementNumber(l_nbMul, l_cardtype);
+                l_eToga.positive = true;
                 elements.Add(l_eToga);
             }
         }

@@ -49,7 +49,7 @@ namespace TalreLin.Algebra.Core.Equations
             l_Sign = spriteFont.MeasureString(m_EqualSign);
             return new Vector2
             {
-                x = l_Left.x + l_Sign.x + l_Right.x + 10,
+                x = l_Left.x + l_Sign.x + l_Right.x + 30,
                 y = Math.Max(l_Left.y, l_Right.y)
             };
         }

@@ -46,8 +46,7 @@ namespace TalreLin.Algebra.Core.Levels
 			text 				= Json.Serialize( data );
 		
 			backgroundImage 	= (string)data["backgroundImage"];
-			// These casts assume the parser yields int; MiniJSON gives whole numbers as long, so
-			// the cast fails unless the parser differs.
+			// These casts rest on the parser giving whole numbers as int, as the level decoder does.
 			maxStars 			= (int)data["nbMaxStars"];
 			// Every key read here must be present, or the lookup throws.
 			starsToUnlock 		= (int)data["nbStarsToUnlock"];

@@ -43,10 +43,10 @@ namespace TalreLin.Algebra.Core.Levels
             var keys = GetLevelBundleKeys();
             int index = FindIndex(keys, current);
 
-            // Falls back to the first key, which is the store bundle, not the default bundle.
+            // An unknown key falls back to the default bundle.
             if (index == -1)
             {
-                index = 0;
+                index = FindIndex(keys, GetDefaultBundleKey());
             }
 
             var newKey = keys[index];

@@ -421,7 +421,7 @@ namespace TalreLin.Algebra.Core.Levels
             /// </summary>
             internal TimerData DecodeTimer()
             {
-                IDictionary<string, object> time = (IDictionary<string, object>)levelData["timer"];
+                IDictionary<string, object> time = (IDictionary<string, object>)OptionalField(levelData, "timer", null);
                 if (null != time)
                 {
                     int duration = RequiredIntField(time, "duration");
