@@ -107,7 +107,7 @@ namespace Tests
         [InlineData(3, "01", "D0>L0v R0.2>R0.0 c:R0.0 L0.2>L0.0 c:L0.0 D1>LE R1>R0 L1>L2 c:L1")]
         [InlineData(3, "02", "L0.0>L1 D0>L0v R0.2>R0.0 c:R0.0 L0.2>L0.0 c:L0.0 D1>LE R1>R0 L1>L2 c:L1")]
         [InlineData(3, "03", "L1>L0 D0>L0v R0.2>R0.0 c:R0.0 L0.2>L0.0 c:L0.0")]
-        [InlineData(4, "01", "D1>RE D1>LE L1>L0 R1>R2 c:R1")]
+        [InlineData(4, "01", "D1>LE D1>R1 L1>L0 c:R1")]
         [InlineData(4, "02", "D0>L0v D0>R0.2 R0.2>R0.0 c:R0.0 L0.2>L0.0 c:L0.0")]
         [InlineData(4, "03", "D0>RE L1>L0 R1>R2 c:R1")]
         public void ShippedLevelIsWonInItsBestCount(int chapter, string levelId, string moves)

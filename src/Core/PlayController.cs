@@ -356,7 +356,7 @@ namespace TalreLin.Algebra.Core
 				RestartLevel();
 			}
 			
-			if (showUndo && MouseFinger.TestButtonUp(undoButtonRect))
+			if (showUndo && (state == State.Play || state == State.WaitingNext) && levelController.cardLines.CanUndo() && MouseFinger.TestButtonUp(undoButtonRect))
 			{
 				gamingStatsManager.NotifyLevelUndo();
 				// The undo runs before the CanUndo check below, so that check sees the lines left

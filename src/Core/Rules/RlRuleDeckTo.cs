@@ -110,10 +110,14 @@ namespace TalreLin.Algebra.Core.Rules
 				AudioManager.PlayClip2D("Sons/SndEff_A_SnapDetected_snap", 1f);
 			}
 			// This check runs after the card check, so the target rect wins when both match and
-			// the card snap is cleared.
+			// the card snap and its highlight are cleared.
 			if (m_ShowGauffre && GeometryUtility.RectContainsPnt(m_RectGauffre, m_Pos, m_SnappingRadius))
 			{
 				m_SnapGauffre = true;
+				if (m_CardSnapped != null)
+				{
+					m_CardSnapped.isSnapSelected = false;
+				}
 				m_CardSnapped = null;
 				RlRuleMgr.instance.SnappedRule = this;
 				PriorityFound = 10;
@@ -305,7 +309,8 @@ namespace TalreLin.Algebra.Core.Rules
 
 		public override bool ExecuteNonAutoSnappingDragEnd(MouseController.Evt _Evt, Card _Card)
 		{
-			// The move is counted before any checks, so a snap that is refused still counts.
+			// The move is counted before any checks, so a snap that is refused still counts; an
+			// accepted one counts once.
 			LevelController.Instance.AddAMove();
 			m_CardStart.isPhantom = false;
 			if (m_SnapGauffre)
@@ -323,7 +328,6 @@ namespace TalreLin.Algebra.Core.Rules
 				CreateFinalAction(_Card);
 				m_DeckCardWantsToGo.EndAction();
 				m_IsNonAutoFinished = true;
-				LevelController.Instance.AddAMove();
 				return true;
 			}
 			return false;

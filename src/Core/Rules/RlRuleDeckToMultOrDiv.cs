@@ -466,8 +466,8 @@ namespace TalreLin.Algebra.Core.Rules
                             RlRuleMgr.instance.dragCard.localRect.y =
                                 RlRuleMgr.instance.dragCard.localRect.y * (1.0f - smoothCoef) +
                                 posTarget.y * smoothCoef;
-                            m_FirstDrawOf_RSTFound = false;
                         }
+                        m_FirstDrawOf_RSTFound = false;
 
                         // The dragged card's offset from its own target is copied onto every other
                         // target's mirror card, so all the previews move in step.

@@ -152,7 +152,7 @@ namespace TalreLin.Algebra.Core.Rules
             else
             {
                 m_ParentAdd.RemoveChild(m_CardStart);
-                newAdd.Add((Card)new CardElementNumber(1f, CardPrototype.CardType.Pokemon));
+                newAdd.Add((Card)new CardElementNumber(1f, RlRuleMgr.GetPreferredCardType()));
             }
             if (m_RSTFound.m_AssociatedCard.parent.GetType().Equals(typeof(CardGroupMult)))
             {

@@ -191,6 +191,7 @@ namespace TalreLin.Algebra.Core.Rules
 
             //Si on reoit un nouveau drag :  MaJ de la liste des targets 
             StartSnapTarget();
+            m_LRootScalar.Clear();
 
             if (card is null)
                 return false;

@@ -195,15 +195,14 @@ namespace TalreLin.Algebra.Core.Rules
 
 		public override bool ExecuteSnappingDragEnd(MouseController.Evt _Evt, Card _Card)
 		{ 
-			// Here the move is counted before the checks, so a refused snapped drop is still
-			// counted.
-			LevelController.Instance.AddAMove();
-
 			m_CardStart.isPhantom = false;
 			
 			if(!CardCanAcceptDraggedCard(_Card))
 				return false;
 			
+			// A move is counted only once the drop is accepted.
+			LevelController.Instance.AddAMove();
+
 			ShowSolution(_Card);
 
 			return true;

@@ -65,6 +65,7 @@ namespace TalreLin.Algebra.Core.Rules
 				LS.isSnapPossible = false;		
 				LS.isSnapSelected = false;
 			}
+			m_LCardTarget.Clear();
 
 			// Board-level snap highlights are cleared too.
 			Board.m_SnapPossibleLeft = false;

@@ -189,6 +189,7 @@ namespace TalreLin.Algebra.Core.Tutorials
 				}
 				else
 				{
+					m_ClassicErrorStartTime = -1.0f;
 					CardGroupAdd LcRightSide 	= (CardGroupAdd) LevelController.Instance.GetEquationLine().m_RightSide;
 					CardGroupAdd LcLeftSide 	= (CardGroupAdd) LevelController.Instance.GetEquationLine().m_LeftSide;
 					

@@ -34,8 +34,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
                     Card cToReplace = parCast.Get(0);
                     cToReplace.localRect.x = parCast.localRect.x;
 
-                    // A removed child that was not at the group's left edge sat before the
-                    // survivor, so the survivor moves right by that child's width.
+                    // The rules move the removed child onto the survivor first, so a removed child
+                    // away from the group's left edge marks a survivor right of the group's start,
+                    // which moves right by that child's width to stay in place.
                     if (_Child.globalRect.x != _Parent.globalRect.x)
                     {
                         cToReplace.localRect.x += _Child.GetLocalWidth();

@@ -292,7 +292,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 			{
 				return;
 			}
-			GUISkin skin = GUI.skin;
+			Font font = GUI.skin.font;
 			GUI.skin.font = FontManager.Instance.GetFontTitle(2).font;
 			// Captions are hidden while any popup in the view layer is visible.
 			if (popupViewLayer == null || !popupViewLayer.IsVisible)
@@ -315,7 +315,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 					DrawButtonText(m_ButWeb, "ForParents", TextAlignment.BelowRight);
 				}
 			}
-			GUI.skin = skin;
+			GUI.skin.font = font;
 		}
 
 		public void EndAction()

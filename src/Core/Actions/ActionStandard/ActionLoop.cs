@@ -1,18 +1,33 @@
+using System.Collections.Generic;
+
 namespace TalreLin.Algebra.Core.Actions.ActionStandard
 {
     /// <summary>
     /// Replays its series, counting one loop each time the base reports the end. The end of the
-    /// series also clears its actions, so later loops run an empty series. m_NbLoop must be at
-    /// least 1, or the == test never stops it.
+    /// series also clears its actions, so they are added again for each later loop.
     /// </summary>
     public class ActionLoop : ActionSerie
     {
         public int m_CurrentLoop;
         public int m_NbLoop = 1;
+        private readonly List<ActionBase> m_LoopActions = new List<ActionBase>();
 
         public ActionLoop(int _NbLoop)
         {
             m_NbLoop = _NbLoop;
+        }
+
+        public override void AddAction(ActionBase AB)
+        {
+            m_LoopActions.Add(AB);
+            base.AddAction(AB);
+        }
+
+        private void Replay()
+        {
+            foreach (ActionBase action in m_LoopActions)
+                base.AddAction(action);
+            base.StartAction();
         }
 
         public override void StartAction()
@@ -29,8 +44,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
             else
             {
                 m_CurrentLoop++;
-                if (m_CurrentLoop == m_NbLoop)
+                if (m_CurrentLoop >= m_NbLoop)
                     return false;
+                Replay();
             }
             return true;
         }
@@ -42,8 +58,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
             else
             {
                 m_CurrentLoop++;
-                if (m_CurrentLoop == m_NbLoop)
+                if (m_CurrentLoop >= m_NbLoop)
                     return false;
+                Replay();
             }
             return true;
         }

@@ -21,7 +21,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
         //********************************************************************************************************
         // Les Fonctions
 
-        public void AddAction(ActionBase AB)
+        public virtual void AddAction(ActionBase AB)
         {
             AAction.Add(AB);                // Reference the actionClass
             NbAction++;						// One more actionClass to do
