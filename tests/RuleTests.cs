@@ -53,6 +53,12 @@ namespace Tests
                 play.Play("t:D0");
                 Assert.Equal("-4", Deck());
                 Assert.Equal("7=x+4", Levels.Equation());
+                // A double tap turns it too.
+                var deckCard = Levels.Centre(Levels.Deck(0));
+                play.Session.Click(deckCard.x, deckCard.y);
+                play.Session.Click(deckCard.x, deckCard.y);
+                play.Session.Wait(1.5f);
+                Assert.Equal("4", Deck());
             }
         }
 

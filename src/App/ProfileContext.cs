@@ -62,8 +62,8 @@ namespace TalreLin.Algebra.App
 			var sceneContexts = scene.GetRootGameObjects().Select(go => go.GetComponent<SceneContext>());
 
 			// Takes the first root SceneContext's parent contracts; a scene with no SceneContext
-			// makes FirstOrDefault return null and Contains throw.
-			if ((from context in sceneContexts where context select context.ParentContractNames).FirstOrDefault().Contains("Profile"))
+			// is left alone.
+			if ((from context in sceneContexts where context select context.ParentContractNames).FirstOrDefault()?.Contains("Profile") == true)
 			{
 				// A scene whose context is parented to the Profile contract becomes the active
 				// scene for newly created objects.

@@ -21,8 +21,8 @@ namespace TalreLin.Algebra.Localization
 		private void OnGUI()
 		{
 			// OnGUI can run several times per frame, but GetKeyDown is true for the whole frame,
-			// so one press may advance the language more than once.
-			if ( UnityEngine.Input.GetKeyDown(KeyCode.L) )
+			// so only the frame's one repaint advances the language.
+			if ( Event.current.type == EventType.Repaint && UnityEngine.Input.GetKeyDown(KeyCode.L) )
 			{
 				appStatusManager.NextLanguage();
 			}

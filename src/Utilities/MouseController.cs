@@ -69,7 +69,7 @@ namespace TalreLin.Algebra.Utilities {
         public List<Evt> m_LEvt = new List<Evt>();
 
         private readonly AppStatusManager appStatusManager;
-        private readonly float m_DelayBefore2Clic;
+        private readonly float m_DelayBefore2Clic = 0.25f;
         private readonly float m_DelayStartLong = 0.35f;
         /// <summary>
         /// Stays at 12 pixels until AdaptToScreen runs.

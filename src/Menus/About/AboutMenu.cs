@@ -113,8 +113,8 @@ namespace TalreLin.Algebra.Menus.About
 			}
 			DrawBackButton();
 
-			// Save skin.
-			GUISkin myskin		= GUI.skin;
+			// Save font.
+			Font myfont			= GUI.skin.font;
 			GUI.skin.font		= aq.GetFontTitle(2).font;
 
 			// Buttons
@@ -124,8 +124,8 @@ namespace TalreLin.Algebra.Menus.About
 			// The version text is built at runtime, so it is drawn unlocalized.
 			DrawButtonText(version, "Version: " + appStatusManager.GetFullDisplayVersionNumber(),0,false);
 			
-			// Restore skin.
-			GUI.skin			= myskin;
+			// Restore font.
+			GUI.skin.font		= myfont;
 
 			DrawPrivacyPolicy();
 		}

@@ -320,7 +320,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
             DrawBackButton();
 
-            var old = GUI.skin;
+            var old = GUI.skin.font;
 
             GUI.skin.font = FontManager.Instance.GetFontTitle(2).font;
 
@@ -410,7 +410,7 @@ namespace TalreLin.Algebra.Menus.Levels
                 }
             }
 
-            GUI.skin = old;
+            GUI.skin.font = old;
         }
 
         /// <summary>

@@ -202,9 +202,9 @@ namespace TalreLin.Algebra.Menus.Victory
                 RMessage = new Rect(50 * GUIUtility.AdaptScreenWidthFactor(), Screen.height / 3 - 30, 380 * GUIUtility.AdaptScreenWidthFactor(), 200 * GUIUtility.AdaptScreenHeightFactor());
                 RMessage2 = new Rect(50 * GUIUtility.AdaptScreenWidthFactor(), Screen.height / 3 - 30, 380 * GUIUtility.AdaptScreenWidthFactor(), 200 * GUIUtility.AdaptScreenHeightFactor());
 
-                // GUI.skin is a shared global, so the skin saved here is put back after drawing to
+                // GUI.skin is a shared global, so the font saved here is put back after drawing to
                 // avoid leaking this font to other OnGUI code.
-                var saveGUIskin = GUI.skin;
+                var saveGUIfont = GUI.skin.font;
 
                 // The fitting search is run only the first time; its result is kept for later
                 // frames and openings, so a language change after that keeps the old size.
@@ -244,7 +244,7 @@ namespace TalreLin.Algebra.Menus.Victory
                 ActionFirstPage.DrawButtonText(m_ButPlay, "Win.PlayNext", ActionFirstPage.TextAlignment.Centered, 0); //Bouton Play
                 SetAppreciation();
 
-                GUI.skin = saveGUIskin;
+                GUI.skin.font = saveGUIfont;
             }
 
             if (m_Etoile1 == null)
