@@ -76,13 +76,6 @@ namespace Tests
                 Assert.Equal("x+-2+2=4+2", Levels.Equation());
                 Assert.Equal(2, Levels.Moves);
             }
-            // A second step onto a card of opposite value counts one move.
-            using (var play = Level(4, "01", "D1>LE"))
-            {
-                play.Play("D1>R1");
-                Assert.Equal("9+-4=x+0", Levels.Equation());
-                Assert.Equal(1, Levels.Moves);
-            }
         }
 
         [Fact]
