@@ -97,20 +97,20 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public bool IsInBoardRight(Vector2 _p, float _size)
         {
-            bool ret1 = IsInBoardRight( new Vector2( _p.x - _size / 2f , _p.y - _size / 2f ) );
-            bool ret2 = IsInBoardRight( new Vector2( _p.x + _size / 2f , _p.y - _size / 2f ) );
-            bool ret3 = IsInBoardRight( new Vector2( _p.x + _size / 2f , _p.y + _size / 2f ) );
-            bool ret4 = IsInBoardRight( new Vector2( _p.x - _size / 2f , _p.y + _size / 2f ) );
-            return ret1 && ret2 && ret3 && ret4;
+            bool topLeftIn = IsInBoardRight( new Vector2( _p.x - _size / 2f , _p.y - _size / 2f ) );
+            bool topRightIn = IsInBoardRight( new Vector2( _p.x + _size / 2f , _p.y - _size / 2f ) );
+            bool bottomRightIn = IsInBoardRight( new Vector2( _p.x + _size / 2f , _p.y + _size / 2f ) );
+            bool bottomLeftIn = IsInBoardRight( new Vector2( _p.x - _size / 2f , _p.y + _size / 2f ) );
+            return topLeftIn && topRightIn && bottomRightIn && bottomLeftIn;
         }
 
         public bool IsInBoardLeft(Vector2 _p, float _size)
         {
-            bool ret1 = IsInBoardLeft( new Vector2( _p.x - _size / 2f, _p.y - _size / 2f ) );
-            bool ret2 = IsInBoardLeft( new Vector2( _p.x + _size / 2f, _p.y - _size / 2f ) );
-            bool ret3 = IsInBoardLeft( new Vector2( _p.x + _size / 2f, _p.y + _size / 2f ) );
-            bool ret4 = IsInBoardLeft( new Vector2( _p.x - _size / 2f, _p.y + _size / 2f ) );
-            return ret1 && ret2 && ret3 && ret4;
+            bool topLeftIn = IsInBoardLeft( new Vector2( _p.x - _size / 2f, _p.y - _size / 2f ) );
+            bool topRightIn = IsInBoardLeft( new Vector2( _p.x + _size / 2f, _p.y - _size / 2f ) );
+            bool bottomRightIn = IsInBoardLeft( new Vector2( _p.x + _size / 2f, _p.y + _size / 2f ) );
+            bool bottomLeftIn = IsInBoardLeft( new Vector2( _p.x - _size / 2f, _p.y + _size / 2f ) );
+            return topLeftIn && topRightIn && bottomRightIn && bottomLeftIn;
         }
 
         public bool IsInBoard(Rect _R)
@@ -123,20 +123,20 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public bool IsInBoardLeft(Rect _R)
         {
-            bool ret1 = IsInBoardLeft( new Vector2( _R.x, _R.y ) );
-            bool ret2 = IsInBoardLeft( new Vector2( _R.x + _R.width, _R.y ) );
-            bool ret3 = IsInBoardLeft( new Vector2( _R.x + _R.width, _R.y + _R.height ) );
-            bool ret4 = IsInBoardLeft( new Vector2( _R.x, _R.y + _R.height ) );
-            return ret1 && ret2 && ret3 && ret4;
+            bool topLeftIn = IsInBoardLeft( new Vector2( _R.x, _R.y ) );
+            bool topRightIn = IsInBoardLeft( new Vector2( _R.x + _R.width, _R.y ) );
+            bool bottomRightIn = IsInBoardLeft( new Vector2( _R.x + _R.width, _R.y + _R.height ) );
+            bool bottomLeftIn = IsInBoardLeft( new Vector2( _R.x, _R.y + _R.height ) );
+            return topLeftIn && topRightIn && bottomRightIn && bottomLeftIn;
         }
 
         public bool IsInBoardRight(Rect _R)
         {
-            bool ret1 = IsInBoardRight( new Vector2( _R.x, _R.y ) );
-            bool ret2 = IsInBoardRight( new Vector2( _R.x + _R.width, _R.y ) );
-            bool ret3 = IsInBoardRight( new Vector2( _R.x + _R.width, _R.y + _R.height ) );
-            bool ret4 = IsInBoardRight( new Vector2( _R.x, _R.y + _R.height ) );
-            return ret1 && ret2 && ret3 && ret4;
+            bool topLeftIn = IsInBoardRight( new Vector2( _R.x, _R.y ) );
+            bool topRightIn = IsInBoardRight( new Vector2( _R.x + _R.width, _R.y ) );
+            bool bottomRightIn = IsInBoardRight( new Vector2( _R.x + _R.width, _R.y + _R.height ) );
+            bool bottomLeftIn = IsInBoardRight( new Vector2( _R.x, _R.y + _R.height ) );
+            return topLeftIn && topRightIn && bottomRightIn && bottomLeftIn;
         }
 
         /// <summary>

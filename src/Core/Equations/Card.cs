@@ -213,13 +213,13 @@ namespace TalreLin.Algebra.Core.Equations {
             var visibleCardRect = GetVisibleCardRect();
 
             if (zoom != 1f) {
-                float num = visibleCardRect.width * zoom;
-                visibleCardRect.x = visibleCardRect.x + visibleCardRect.width / 2f - num / 2f;
-                visibleCardRect.width = num;
+                float zoomedWidth = visibleCardRect.width * zoom;
+                visibleCardRect.x = visibleCardRect.x + visibleCardRect.width / 2f - zoomedWidth / 2f;
+                visibleCardRect.width = zoomedWidth;
 
-                float num2 = visibleCardRect.height * zoom;
-                visibleCardRect.y = visibleCardRect.y + visibleCardRect.height / 2f - num2 / 2f;
-                visibleCardRect.height = num2;
+                float zoomedHeight = visibleCardRect.height * zoom;
+                visibleCardRect.y = visibleCardRect.y + visibleCardRect.height / 2f - zoomedHeight / 2f;
+                visibleCardRect.height = zoomedHeight;
             }
 
             if (!visibleCardRect.Contains(position)) {
@@ -234,25 +234,25 @@ namespace TalreLin.Algebra.Core.Equations {
         /// </summary>
         public virtual Card FindNearestCardAtPos(ref float minDistance, Vector2 position) {
             Rect visibleCardRect = GetVisibleCardRect();
-            float num = 0f;
+            float distanceX = 0f;
             if (position.x < visibleCardRect.x) {
-                num = visibleCardRect.x - position.x;
+                distanceX = visibleCardRect.x - position.x;
             }
             if (position.x > visibleCardRect.x + visibleCardRect.width) {
-                num = position.x - (visibleCardRect.x + visibleCardRect.width);
+                distanceX = position.x - (visibleCardRect.x + visibleCardRect.width);
             }
-            float num2 = 0f;
+            float distanceY = 0f;
             if (position.y < visibleCardRect.y) {
-                num2 = visibleCardRect.y - position.y;
+                distanceY = visibleCardRect.y - position.y;
             }
             if (position.y > visibleCardRect.y + visibleCardRect.height) {
-                num2 = position.y - (visibleCardRect.y + visibleCardRect.height);
+                distanceY = position.y - (visibleCardRect.y + visibleCardRect.height);
             }
-            float num3 = Mathf.Max(num, num2);
-            if (num3 > minDistance) {
+            float distance = Mathf.Max(distanceX, distanceY);
+            if (distance > minDistance) {
                 return null;
             }
-            minDistance = num3;
+            minDistance = distance;
             return this;
         }
 

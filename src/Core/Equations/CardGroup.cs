@@ -257,16 +257,13 @@ namespace TalreLin.Algebra.Core.Equations
         public override Card FindCardAtPos(Vector2 position, float zoom)
         {
             Card result = null;
-            Card result2 = null;
             foreach (EquationGroupElement element in elements)
             {
-                result2 = element.card.FindCardAtPos(position, zoom);
-                if (result2 != null)
-                    result = result2;
+                Card found = element.card.FindCardAtPos(position, zoom);
+                if (found != null)
+                    result = found;
             }
-            if (result != null)
-                return result;
-            return null;
+            return result;
         }
 
         /// <summary>
@@ -280,9 +277,9 @@ namespace TalreLin.Algebra.Core.Equations
             {
                 foreach (EquationGroupElement element in elements)
                 {
-                    Card result2 = element.card.FindNearestCardAtPos(ref minDistance, position);
-                    if (result2 != null)
-                        result = result2;
+                    Card found = element.card.FindNearestCardAtPos(ref minDistance, position);
+                    if (found != null)
+                        result = found;
                 }
             }
             return result;
@@ -319,8 +316,8 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public override void AddRemoveZero()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 elements[i].card.AddRemoveZero();
             }
@@ -328,8 +325,8 @@ namespace TalreLin.Algebra.Core.Equations
 
         public override void MultRemoveOne()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 elements[i].card.MultRemoveOne();
             }
@@ -355,8 +352,8 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public override void SimplifyIdenticalNumbersInAdd()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 elements[i].card.SimplifyIdenticalNumbersInAdd();
             }
@@ -365,8 +362,8 @@ namespace TalreLin.Algebra.Core.Equations
 
         public override void SimplifyIdenticalNumbersInMult()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 elements[i].card.SimplifyIdenticalNumbersInMult();
             }
@@ -447,12 +444,12 @@ namespace TalreLin.Algebra.Core.Equations
             /// <summary>
             /// The guard keeps every element built this way from holding a null card.
             /// </summary>
-            public EquationGroupElement(bool b, Card mgb)
+            public EquationGroupElement(bool isPositive, Card card)
             {
-                positive = b;
-                if (mgb is null)
-                    throw new System.ArgumentNullException("Not allowed to build a mthcardgroupbase with a null CardBase : MthCardBase mgb == null");
-                card = mgb;
+                positive = isPositive;
+                if (card is null)
+                    throw new System.ArgumentNullException("Not allowed to build an EquationGroupElement with a null card");
+                this.card = card;
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
@@ -127,33 +128,31 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public override Vector2 GetEquationSize(SpriteFont spriteFont)
         {
-            Vector2 charSize = new Vector2();
-            charSize = spriteFont.MeasureString(m_AddSign);
-            Vector2 s2 = new Vector2();
-            s2 = spriteFont.MeasureString(m_SubSign);
+            Vector2 addSignSize = spriteFont.MeasureString(m_AddSign);
+            Vector2 subSignSize = spriteFont.MeasureString(m_SubSign);
             Vector2 result = new Vector2();
-            bool m_FirstOne = true;
+            bool first = true;
             foreach (EquationGroupElement element in elements)
             {
                 if (element.positive)
                 {
-                    if (!m_FirstOne)
-                        result.x += charSize.x;
+                    if (!first)
+                        result.x += addSignSize.x;
                 }
                 else
                 {
-                    result.x += s2.x;
+                    result.x += subSignSize.x;
                 }
-                m_FirstOne = false;
+                first = false;
                 Vector2 actualSize = element.card.GetEquationSize(spriteFont);
                 result.x += actualSize.x;
                 result.y = Mathf.Max(result.y, actualSize.y);
             }
             if (showBracket)
             {
-                Vector2 charSize2 = spriteFont.MeasureString("(");
-                result.x += charSize2.x + charSize2.x;
-                result.y = Mathf.Max(result.y, charSize2.y);
+                Vector2 bracketSize = spriteFont.MeasureString("(");
+                result.x += bracketSize.x + bracketSize.x;
+                result.y = Mathf.Max(result.y, bracketSize.y);
             }
             return result;
         }
@@ -188,8 +187,8 @@ namespace TalreLin.Algebra.Core.Equations
 
         public override void ComputeNumbers()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 elements[i].card.ComputeNumbers();
             }
@@ -204,11 +203,11 @@ namespace TalreLin.Algebra.Core.Equations
         public void ComputeNumbers_NoRecursion()
         {
             System.Type numType = typeof(CardElementNumber);
-            System.Collections.Generic.List<int> toRemove = new System.Collections.Generic.List<int>();
+            List<int> toRemove = new List<int>();
             float sum = 0;
             CardPrototype.CardType cardType = CardPrototype.CardType.Pokemon;
-            int num2 = elements.Count;
-            for (int i = 0; i < num2; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 EquationGroupElement element = elements[i];
                 if (element.card.GetType() == numType)
@@ -243,11 +242,11 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public override Card Negate()
         {
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
-                EquationGroupElement element2 = elements[i];
-                element2.card = element2.card.Negate();
+                EquationGroupElement element = elements[i];
+                element.card = element.card.Negate();
             }
             return this;
         }
@@ -293,9 +292,9 @@ namespace TalreLin.Algebra.Core.Equations
         {
             base.AddRemoveZero();
             System.Type numType = typeof(CardElementNumber);
-            System.Collections.Generic.List<int> zeroId = new System.Collections.Generic.List<int>();
-            int num = elements.Count;
-            for (int i = 0; i < num; i++)
+            List<int> zeroId = new List<int>();
+            int count = elements.Count;
+            for (int i = 0; i < count; i++)
             {
                 EquationGroupElement element = elements[i];
                 if (element.card.GetType() == numType && ((CardElementNumber)element.card).Value == 0)

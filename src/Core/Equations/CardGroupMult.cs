@@ -270,18 +270,18 @@ namespace TalreLin.Algebra.Core.Equations
         /// True only for the first card of the numerator or denominator, which is never drawn
         /// shifted behind its neighbour. Relies on m_LNumDen being current.
         /// </summary>
-        public bool CardIsOnTheLeft(Card _mcb)
+        public bool CardIsOnTheLeft(Card _card)
         {
             if(m_LNumDen[0].Count > 0)
             {
-                if(_mcb == m_LNumDen[0][0])
+                if(_card == m_LNumDen[0][0])
                 {
                     return true;
                 }
             }
             if (m_LNumDen[1].Count > 0)
             {
-                if (_mcb == m_LNumDen[1][0])
+                if (_card == m_LNumDen[1][0])
                 {
                     return true;
                 }
@@ -572,12 +572,9 @@ namespace TalreLin.Algebra.Core.Equations
         }
         public Vector2 GetOneSideSize(SpriteFont _f, bool _IsPositiv)
         {
-            Vector2 l_SizeMult;
-            l_SizeMult = new Vector2();
-            l_SizeMult = _f.MeasureString(m_MultSign);
+            Vector2 l_SizeMult = _f.MeasureString(m_MultSign);
 
-            Vector2 l_OneSideSize;
-            l_OneSideSize = new Vector2();
+            Vector2 l_OneSideSize = new Vector2();
             bool l_First = true;
             foreach (EquationGroupElement item in elements)
             {
@@ -609,18 +606,18 @@ namespace TalreLin.Algebra.Core.Equations
         /// Counts direct and nested matches by IsIdentical; nested CardGroupMult children are
         /// searched recursively.
         /// </summary>
-        public int CountCard(Card _mcb)
+        public int CountCard(Card _card)
         {
             int l_count = 0;
             foreach (EquationGroupElement item in elements)
             {
-                if (item.card.IsIdentical(_mcb))
+                if (item.card.IsIdentical(_card))
                 {
                     l_count++;
                 }
                 if (item.card.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    l_count += ((CardGroupMult)item.card).CountCard(_mcb);
+                    l_count += ((CardGroupMult)item.card).CountCard(_card);
                 }
             }
             return l_count;
@@ -798,19 +795,19 @@ namespace TalreLin.Algebra.Core.Equations
                 return Card.ComparedAbsoluteValue.DifferentValue;
             }
             CardGroupMult l_eSrc = (CardGroupMult)card;
-            Card.ComparedAbsoluteValue test1 = CompareAbsoluteValue_LL(l_eSrc);
-            if (test1 == Card.ComparedAbsoluteValue.DifferentValue)
+            Card.ComparedAbsoluteValue l_Forward = CompareAbsoluteValue_LL(l_eSrc);
+            if (l_Forward == Card.ComparedAbsoluteValue.DifferentValue)
             {
                 return Card.ComparedAbsoluteValue.DifferentValue;
             }
-            Card.ComparedAbsoluteValue test2 = l_eSrc.CompareAbsoluteValue_LL(this);
+            Card.ComparedAbsoluteValue l_Backward = l_eSrc.CompareAbsoluteValue_LL(this);
             // Both directions must match and agree on sign, otherwise a subset would pass as
             // equal.
-            if (test2 == Card.ComparedAbsoluteValue.DifferentValue || test1 != test2)
+            if (l_Backward == Card.ComparedAbsoluteValue.DifferentValue || l_Forward != l_Backward)
             {
                 return Card.ComparedAbsoluteValue.DifferentValue;
             }
-            return test1;
+            return l_Forward;
         }
         /// <summary>
         /// For a product answer, only the element counts are compared, ignoring -1 factors; no

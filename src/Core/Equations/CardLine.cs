@@ -44,9 +44,7 @@ namespace TalreLin.Algebra.Core.Equations
         {
             Vector2 l_Left = m_LeftSide.GetEquationSize(spriteFont);
             Vector2 l_Right = m_RightSide.GetEquationSize(spriteFont);
-            Vector2 l_Sign;
-            l_Sign = new Vector2();
-            l_Sign = spriteFont.MeasureString(m_EqualSign);
+            Vector2 l_Sign = spriteFont.MeasureString(m_EqualSign);
             return new Vector2
             {
                 x = l_Left.x + l_Sign.x + l_Right.x + 30,

@@ -207,55 +207,55 @@ namespace TalreLin.Algebra.Core.Equations
         /// Draws each card, then places the signs by screen x order, not list order.
         /// </summary>
         public void
-            OnGUIEqtGroup(CardGroup megb, Vector2 _Dec, float _Zoom)
+            OnGUIEqtGroup(CardGroup group, Vector2 _Dec, float _Zoom)
         {
-            var ltri = new List<int>();
+            var sortedIndices = new List<int>();
 
-            for (var k = 0; k < megb.elements.Count; k++)
+            for (var k = 0; k < group.elements.Count; k++)
             {
-                var md = megb.elements[k].card;
-                md.DrawCard(_Dec, new Vector2(_Zoom, _Zoom));
+                var card = group.elements[k].card;
+                card.DrawCard(_Dec, new Vector2(_Zoom, _Zoom));
 
                 // Insertion sort on globalRect.x: the index goes after every card already placed
                 // further left; equal x values keep their list order.
                 var i = 0;
-                for (int j = 0; j < ltri.Count; j++)
+                for (int j = 0; j < sortedIndices.Count; j++)
                 {
-                    var mSecond = ltri[j];
+                    var placedIndex = sortedIndices[j];
 
-                    var mCard2 = megb.elements[mSecond].card;
+                    var placedCard = group.elements[placedIndex].card;
 
-                    if (md.globalRect.x > mCard2.globalRect.x)
+                    if (card.globalRect.x > placedCard.globalRect.x)
                         i = j + 1;
                 }
-                ltri.Insert(i, k);
+                sortedIndices.Insert(i, k);
             }
 
             /*Draw +- between pokemons*/
             if (m_IsInLine)
                 if (m_TexButtonPlus != null)
-                    for (var k = 0; k < megb.elements.Count - 1; k++)
+                    for (var k = 0; k < group.elements.Count - 1; k++)
                     {
                         Rect r = new Rect();
-                        var mc = megb.elements[ltri[k]].card;
-                        var mc2 = megb.elements[ltri[k + 1]].card;
+                        var leftCard = group.elements[sortedIndices[k]].card;
+                        var rightCard = group.elements[sortedIndices[k + 1]].card;
 
-                        var t = m_TexButtonPlus;
+                        var signTexture = m_TexButtonPlus;
 
                         // The sign before a card shows that card's own sign, so the first card
                         // never gets one.
-                        if (!megb.elements[ltri[k + 1]].positive)
-                            t = m_TexButtonMinus;
+                        if (!group.elements[sortedIndices[k + 1]].positive)
+                            signTexture = m_TexButtonMinus;
 
-                        r.width = t.width * mc2.globalScale.x;
-                        r.height = t.height * mc2.globalScale.y;
+                        r.width = signTexture.width * rightCard.globalScale.x;
+                        r.height = signTexture.height * rightCard.globalScale.y;
                         // The sign is centred in the gap between the right edge of the left card
                         // and the left edge of the next card.
-                        r.x = ((mc2.globalRect.x + (mc.globalRect.x + mc.globalRect.width)) / 2) -
+                        r.x = ((rightCard.globalRect.x + (leftCard.globalRect.x + leftCard.globalRect.width)) / 2) -
                               r.width / 2;
-                        r.y = mc2.globalRect.y + mc2.globalRect.height / 2 - r.height / 2;
+                        r.y = rightCard.globalRect.y + rightCard.globalRect.height / 2 - r.height / 2;
 
-                        GUI.DrawTexture(r.AdaptToScreenR(), t);
+                        GUI.DrawTexture(r.AdaptToScreenR(), signTexture);
                     }
         }
 

@@ -86,9 +86,9 @@ namespace TalreLin.Algebra.Core.Equations
 
         public void DrawDivisionBarBetween(Rect _RNum, Rect _RDen, Vector2 _ZoomGlobal)
         {
-            var r1 = new Rect();
-            var r2 = new Rect();
-            var r3 = new Rect();
+            var leftCap = new Rect();
+            var middle = new Rect();
+            var rightCap = new Rect();
 
             /*Adapt the zoomRect for every screen resolution base on height*/
             _RNum.AdaptToScreenResolutionBasedOnWidth();
@@ -96,39 +96,39 @@ namespace TalreLin.Algebra.Core.Equations
             var y = _RNum.y + _RNum.height + m_TexBarreDecalY;
             // The bar thickness follows the screen reference ratio, while its end-cap widths
             // follow only the zoom.
-            var sy = (float) m_TexBarreLeft.height / Utilities.GUIUtility.GetScreenRefRatio() * _ZoomGlobal.y;
+            var sy = m_TexBarreLeft.height / Utilities.GUIUtility.GetScreenRefRatio() * _ZoomGlobal.y;
             // The bar spans from the leftmost edge to the rightmost edge of the numerator and
             // denominator.
             var xl = Mathf.Min(_RNum.x, _RDen.x);
             var xr = Mathf.Max(_RNum.x + _RNum.width, _RDen.x + _RDen.width);
 
-            r1.y = y;
-            r1.height = sy;
+            leftCap.y = y;
+            leftCap.height = sy;
 
-            r1.width = m_TexBarreLeft.width * _ZoomGlobal.x;
-            r1.x = xl;
+            leftCap.width = m_TexBarreLeft.width * _ZoomGlobal.x;
+            leftCap.x = xl;
 
-            GUI.DrawTexture(r1.AdaptToScreenR(), m_TexBarreLeft);
+            GUI.DrawTexture(leftCap.AdaptToScreenR(), m_TexBarreLeft);
 
-            r3.y = y;
-            r3.height = sy;
+            rightCap.y = y;
+            rightCap.height = sy;
 
-            r3.width = m_TexBarreRight.width * _ZoomGlobal.x;
-            r3.x = xr - r3.width;
+            rightCap.width = m_TexBarreRight.width * _ZoomGlobal.x;
+            rightCap.x = xr - rightCap.width;
 
-            GUI.DrawTexture(r3.AdaptToScreenR(), m_TexBarreRight);
+            GUI.DrawTexture(rightCap.AdaptToScreenR(), m_TexBarreRight);
 
 
-            r2.y = y;
-            r2.height = sy;
+            middle.y = y;
+            middle.height = sy;
 
-            r2.x = r1.x + r1.width;
+            middle.x = leftCap.x + leftCap.width;
             // The middle piece fills the gap between the caps; when the caps overlap on a narrow
             // fraction, its width is zero or negative and it is skipped.
-            r2.width = r3.x - r2.x;
+            middle.width = rightCap.x - middle.x;
 
-            if (r2.width > 0)
-                GUI.DrawTexture(r2.AdaptToScreenR(), m_TexBarreMidd);
+            if (middle.width > 0)
+                GUI.DrawTexture(middle.AdaptToScreenR(), m_TexBarreMidd);
         }
 
 

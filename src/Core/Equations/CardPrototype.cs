@@ -261,39 +261,39 @@ namespace TalreLin.Algebra.Core.Equations
             //lecture des textures
             for (var i = 0; i < 12; i++)
             {
-                var cn = (char) ('a' + i);
-                var cn2 = (char) ('A' + i);
+                var lowerLetter = (char) ('a' + i);
+                var upperLetter = (char) ('A' + i);
 
-                var mcp = new CardPrototype("C" + (i + 1),
-                    cn.ToString(),
+                var prototype = new CardPrototype("C" + (i + 1),
+                    lowerLetter.ToString(),
                     "C" + (i + 1), "C" + (i + 1) + "b")
                     {
                         offsetX = 28,
                         offsetY = 0
                     };
-                prototypes.Add(mcp);
+                prototypes.Add(prototype);
 
                 // Only the first ten letters, a to j, get Letter and Transparent kinds; k and l
                 // exist only as Pokemon kinds.
                 if (i < 10)
                 {
-                    mcp = new CardPrototype("C" + (i + 1) + "L",
-                        cn + "L",
-                        "N_" + cn2, "Neg_" + cn2)
+                    prototype = new CardPrototype("C" + (i + 1) + "L",
+                        lowerLetter + "L",
+                        "N_" + upperLetter, "Neg_" + upperLetter)
                         {
                             offsetX = 0,
                             offsetY = 0
                         };
-                    prototypes.Add(mcp);
+                    prototypes.Add(prototype);
 
-                    mcp = new CardPrototype("C" + (i + 1) + "T",
-                        cn + "T",
-                        cn2 + "Pos_t", cn2 + "Neg_t")
+                    prototype = new CardPrototype("C" + (i + 1) + "T",
+                        lowerLetter + "T",
+                        upperLetter + "Pos_t", upperLetter + "Neg_t")
                         {
                             offsetX = 0,
                             offsetY = 0
                         };
-                    prototypes.Add(mcp);
+                    prototypes.Add(prototype);
                 }
             }
 
