@@ -377,10 +377,10 @@ namespace TalreLin.Algebra.Core.Display
                 isAfter = false;
 
                 v.AddBoardInfluence(board);
-                foreach (var v2 in movingRects)
+                foreach (var other in movingRects)
                 {
-                    if (v != v2)
-                        v.AddCardInfluence(v2.rect, isAfter);
+                    if (v != other)
+                        v.AddCardInfluence(other.rect, isAfter);
                     else
                         isAfter = true;
                 }

@@ -50,20 +50,20 @@ namespace TalreLin.Algebra.Core.EquationDecoder
                     CardElementString l_Card;
 
                     string l_Str = l_SimplifiedName;
-                    CardPrototype.CardType l_Type2 = CardPrototype.CardType.Pokemon;
+                    CardPrototype.CardType l_CardType = CardPrototype.CardType.Pokemon;
 
                     // The suffix checks run L then T, so only the last character is tested each
                     // time. For example "3L" gives Letter with text "3", and "aT" gives
                     // Transparent with text "a".
                     if (l_Str[l_Str.Length - 1] == 'L')
                     {
-                        l_Type2 = CardPrototype.CardType.Letter;
+                        l_CardType = CardPrototype.CardType.Letter;
                         l_Str = l_Str.Substring(0, l_Str.Length - 1);
                     }
 
                     if (l_Str[l_Str.Length - 1] == 'T')
                     {
-                        l_Type2 = CardPrototype.CardType.Transparent;
+                        l_CardType = CardPrototype.CardType.Transparent;
                         l_Str = l_Str.Substring(0, l_Str.Length - 1);
                     }
 
@@ -72,11 +72,11 @@ namespace TalreLin.Algebra.Core.EquationDecoder
                     // digits, with any "-" kept, e.g. "-3" for "-N3".
                     if (l_StrWorkin.Contains("N"))
                     {
-                        l_Card = new CardElementNumber(float.Parse(l_Str), l_Type2);
+                        l_Card = new CardElementNumber(float.Parse(l_Str), l_CardType);
                     }
                     else
                     {
-                        l_Card = new CardElementString(l_Str, l_Type2);
+                        l_Card = new CardElementString(l_Str, l_CardType);
                     }
 
                     l_Card.isRecto = !l_IsEquationNeg;

@@ -124,16 +124,14 @@ namespace TalreLin.Algebra.Core.Levels
         {
             // Only the first character is parsed, so ids hold single-digit levels. For example,
             // "37" gives level 3, and an id starting with a non-digit throws FormatException.
-            Int32 level = Int32.Parse(_levelId[0].ToString());
-            return level;
+            return Int32.Parse(_levelId[0].ToString());
         }
 
         public static int GetSubLevel(string _levelId)
         {
             // Reads the second character as the sublevel, so "37" gives 7. An id shorter than two
             // characters throws IndexOutOfRangeException.
-            Int32 level = Int32.Parse(_levelId[1].ToString());
-            return level;
+            return Int32.Parse(_levelId[1].ToString());
         }
 
         public int GetNbLevel()

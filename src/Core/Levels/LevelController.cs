@@ -135,12 +135,12 @@ namespace TalreLin.Algebra.Core.Levels
         public bool IsWon()
         {
             var eqt_line = GetEquationLine();
-            var nb = 0;
-            eqt_line.m_LeftSide.CountCard(ref nb, CardPrototypeBank.CardKey);
-            eqt_line.m_RightSide.CountCard(ref nb, CardPrototypeBank.CardKey);
+            var keyCount = 0;
+            eqt_line.m_LeftSide.CountCard(ref keyCount, CardPrototypeBank.CardKey);
+            eqt_line.m_RightSide.CountCard(ref keyCount, CardPrototypeBank.CardKey);
             // The level is won only when exactly one key card remains across both sides and it
             // stands alone on one of them.
-            if (nb != 1)
+            if (keyCount != 1)
                 return false;
             if (IsXAlone(eqt_line.m_LeftSide))
                 return true;
@@ -170,9 +170,9 @@ namespace TalreLin.Algebra.Core.Levels
         public Card FindX()
         {
             var eqt_line = GetEquationLine();
-            Card nb = FindXOneSide(eqt_line.m_LeftSide);
-            if (nb != null)
-                return nb;
+            Card xCard = FindXOneSide(eqt_line.m_LeftSide);
+            if (xCard != null)
+                return xCard;
             return FindXOneSide(eqt_line.m_RightSide);
         }
         public List<Card> FindAllX()
@@ -190,17 +190,17 @@ namespace TalreLin.Algebra.Core.Levels
             if (m_ATexChain[_WhichChain] == null)
                 m_ATexChain[_WhichChain] = (Texture2D)Resources.Load(string.Format("Images/Fx/Chain/chain0{0}", _WhichChain + 1));
 
-            Rect four_rect             = mcb.GetVisibleCardRect();
+            Rect chainRect = mcb.GetVisibleCardRect();
             // These offsets centre the zoomed texture on the card. With a texture 100 wide, a zoom
             // of 1 and a card 80 wide, the rect shifts left by 10 and becomes 100 wide.
-            float sizeAdaptorTextureX  = (m_ATexChain[_WhichChain].width  * AppStatusManager.CardZoomFactor - four_rect.width);
-            float sizeAdaptorTextureY  = (m_ATexChain[_WhichChain].height * AppStatusManager.CardZoomFactor - four_rect.height);
-            four_rect.x = four_rect.x - sizeAdaptorTextureX / 2;
-            four_rect.y = four_rect.y - sizeAdaptorTextureY / 2;
-            four_rect.width  = m_ATexChain[_WhichChain].width  * AppStatusManager.CardZoomFactor;
-            four_rect.height = m_ATexChain[_WhichChain].height * AppStatusManager.CardZoomFactor;
+            float sizeAdaptorTextureX  = (m_ATexChain[_WhichChain].width  * AppStatusManager.CardZoomFactor - chainRect.width);
+            float sizeAdaptorTextureY  = (m_ATexChain[_WhichChain].height * AppStatusManager.CardZoomFactor - chainRect.height);
+            chainRect.x = chainRect.x - sizeAdaptorTextureX / 2;
+            chainRect.y = chainRect.y - sizeAdaptorTextureY / 2;
+            chainRect.width  = m_ATexChain[_WhichChain].width  * AppStatusManager.CardZoomFactor;
+            chainRect.height = m_ATexChain[_WhichChain].height * AppStatusManager.CardZoomFactor;
 
-            GUI.DrawTexture(GUIUtility.AdaptToScreenR(four_rect), m_ATexChain[_WhichChain]);
+            GUI.DrawTexture(GUIUtility.AdaptToScreenR(chainRect), m_ATexChain[_WhichChain]);
         }
 
         private void OnGUIDrawAllChain(Card mcb, int NbChain)
@@ -520,8 +520,8 @@ namespace TalreLin.Algebra.Core.Levels
         {
             Vector2 _Out = new Vector2();
             _V.x = (_Out.x - 512.0f) * 11.4f / 1024 * Screen.width / Screen.height;
-            float f = (11.4f / 1024 * Screen.width / Screen.height);
-            _Out.x = _V.x / f + 512.0f;
+            float scaleX = 11.4f / 1024 * Screen.width / Screen.height;
+            _Out.x = _V.x / scaleX + 512.0f;
             _Out.y = -_V.y * 768.0f / 11.4f + 384.0f;
             return _Out;
         }
@@ -611,9 +611,9 @@ namespace TalreLin.Algebra.Core.Levels
                 var pos = new Vector2(m_LCardX[i].globalRect.x + 36, m_LCardX[i].globalRect.y + 36);
                 particleXEmitters[i].transform.localPosition = ParticuleV2ToV3(pos);
 
-                var p = particleXEmitters[i].GetComponent<ParticleSystem>();
-                if (!p.isPlaying)
-                    p.Play();
+                var particleEmitter = particleXEmitters[i].GetComponent<ParticleSystem>();
+                if (!particleEmitter.isPlaying)
+                    particleEmitter.Play();
             }
         }
 

@@ -149,7 +149,7 @@ namespace TalreLin.Algebra.Core.Levels
             {
                 CardGroup.EquationGroupElement ege = new CardGroup.EquationGroupElement();
                 ege.positive = sp.positive;
-                ege.card = sp.meeb;
+                ege.card = sp.card;
 
                 ege.card.localRect.x = sp.position.x;
                 ege.card.localRect.y = sp.position.y;
@@ -306,7 +306,7 @@ namespace TalreLin.Algebra.Core.Levels
             public string text;
             public Vector2 position;
             public bool positive;
-            public Card meeb;
+            public Card card;
         }
 
         public class Arrow
@@ -410,7 +410,7 @@ namespace TalreLin.Algebra.Core.Levels
                     E.position.x = (int)position[0];
                     E.position.y = (int)position[1];
 
-                    E.meeb = CardDecoder.Decode(equationCardBank, ref E.positive, E.text);
+                    E.card = CardDecoder.Decode(equationCardBank, ref E.positive, E.text);
                     _LStringPos.Add(E);
                 }
             }
@@ -464,36 +464,36 @@ namespace TalreLin.Algebra.Core.Levels
             /// <summary>
             /// The type test is exact. A null value skips the test and reaches the cast unchanged.
             /// </summary>
-            private static int AsInt(string _Name, object b)
+            private static int AsInt(string _Name, object _Value)
             {
-                if (null != b && !(b is int))
+                if (null != _Value && !(_Value is int))
                     throw new Exception("Expected " + _Name + " of type int");
 
-                return (int)b;
+                return (int)_Value;
             }
 
-            private static bool AsBool(string _Name, object b)
+            private static bool AsBool(string _Name, object _Value)
             {
-                if (null != b && !b.GetType().Equals(typeof(bool)))
-                    throw new Exception("Expected " + _Name + " of type bool but was " + b.GetType());
+                if (null != _Value && !_Value.GetType().Equals(typeof(bool)))
+                    throw new Exception("Expected " + _Name + " of type bool but was " + _Value.GetType());
 
-                return (bool)b;
+                return (bool)_Value;
             }
 
-            private static List<object> AsList(string _Name, object b)
+            private static List<object> AsList(string _Name, object _Value)
             {
-                if (null != b && !b.GetType().Equals(typeof(List<object>)))
-                    throw new Exception("Expected " + _Name + " of type List<object> but was " + b.GetType());
+                if (null != _Value && !_Value.GetType().Equals(typeof(List<object>)))
+                    throw new Exception("Expected " + _Name + " of type List<object> but was " + _Value.GetType());
 
-                return (List<object>)b;
+                return (List<object>)_Value;
             }
 
-            private static string AsString(string _Name, object b)
+            private static string AsString(string _Name, object _Value)
             {
-                if (null != b && b.GetType() != typeof(string))
-                    throw new Exception("Expected " + _Name + " of type String but was " + b.GetType());
+                if (null != _Value && _Value.GetType() != typeof(string))
+                    throw new Exception("Expected " + _Name + " of type String but was " + _Value.GetType());
 
-                return (string)b;
+                return (string)_Value;
             }
 
             private static int RequiredIntField(IDictionary<string, object> _Data, string _Name)
@@ -618,11 +618,10 @@ namespace TalreLin.Algebra.Core.Levels
                     if (obj.GetType() != typeof(string))
                         throw new Exception("Expected BestSolution of type array of string");
 
-                    string elem = (string)obj;
                     var E = new StringPos();
-                    E.text = elem;
+                    E.text = (string)obj;
 
-                    E.meeb = CardDecoder.Decode(equationCardBank, ref E.positive, E.text);
+                    E.card = CardDecoder.Decode(equationCardBank, ref E.positive, E.text);
                     _LStringPos.Add(E);
                 }
             }

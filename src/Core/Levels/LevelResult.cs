@@ -138,13 +138,13 @@ namespace TalreLin.Algebra.Core.Levels
         {
             int bestCount = levelController.levelPrototype.bestCountPossible;
             moveCount = levelController.GetNbMove();
-            movePointCount = PercentOfMaxPntPerLine(((float)moveCount - bestCount) / ((float)bestCount));
+            movePointCount = PercentOfMaxPntPerLine(((float)moveCount - bestCount) / bestCount);
 
             time = levelController.timer.GetLastUpdatedTimeSinceStart();
             // The reference time is half the timer's maximum. For example, a 120 limit gives 60,
             // so finishing in 90 gives a ratio of 0.5.
             float bestTime = levelController.timer.m_TimeMax / 2f;
-            pointTimerCount = PercentOfMaxPntPerLine((float)(time - bestTime) / ((float)bestTime));
+            pointTimerCount = PercentOfMaxPntPerLine((time - bestTime) / bestTime);
 
             // This must run before GetPercentSimplification, which reads the goodCards array
             // filled here.

@@ -33,9 +33,9 @@ namespace TalreLin.Algebra.Core.Progression
                 {
                     Chapter chapter = bundle.chapters[j];
 
-                    for (var u = 0; u < chapter.levels.Count; u++)
+                    for (var k = 0; k < chapter.levels.Count; k++)
                     {
-                        Level level = chapter.levels[u];
+                        Level level = chapter.levels[k];
                         completeLevelCount += (level.LockState == LockState.Completed) ? 1 : 0;
                     }
                 }
