@@ -5,15 +5,15 @@ namespace TalreLin.Algebra.Core.Equations {
 
     public class CardFunc {
         /// <summary>
-        /// If _card is a sum directly inside the sum _parent, its terms are spliced into _parent and
-        /// flipped when _card was subtracted. Returns right after the list changes, so the
+        /// If _Card is a sum directly inside the sum _parent, its terms are spliced into _parent and
+        /// flipped when _Card was subtracted. Returns right after the list changes, so the
         /// enumeration never continues on the altered list.
         /// </summary>
-        public static bool SimplifyOnlyAdd_LL(Card _parent, Card _card) {
+        public static bool SimplifyOnlyAdd_LL(Card _parent, Card _Card) {
             if (_parent.GetType() == typeof(CardGroupAdd)) {
                 CardGroupAdd cardGroupAdd = (CardGroupAdd)_parent;
                 foreach (CardGroup.EquationGroupElement current in cardGroupAdd.elements) {
-                    if (current.card == _card && current.card.GetType() == typeof(CardGroupAdd)) {
+                    if (current.card == _Card && current.card.GetType() == typeof(CardGroupAdd)) {
                         bool negate = !current.positive;
                         foreach (CardGroup.EquationGroupElement inner in ((CardGroupAdd)current.card).elements) {
                             if (negate) {
@@ -38,14 +38,14 @@ namespace TalreLin.Algebra.Core.Equations {
         /// A sum with one positive term is replaced in its parent by that term. The parent must be
         /// a CardGroup. A single negative term is kept.
         /// </summary>
-        public static bool SimplifyOnlyAdd(Card _card) {
-            if (_card.GetType() == typeof(CardGroupAdd)) {
-                CardGroupAdd cardGroupAdd = (CardGroupAdd)_card;
+        public static bool SimplifyOnlyAdd(Card _Card) {
+            if (_Card.GetType() == typeof(CardGroupAdd)) {
+                CardGroupAdd cardGroupAdd = (CardGroupAdd)_Card;
                 if (cardGroupAdd.elements.Count == 1) {
                     CardGroup.EquationGroupElement equationGroupElement = cardGroupAdd.elements[0];
                     if (equationGroupElement.positive) {
-                        CardGroup cardGroup = (CardGroup)_card.parent;
-                        cardGroup.ReplaceChild(_card, equationGroupElement.card);
+                        CardGroup cardGroup = (CardGroup)_Card.parent;
+                        cardGroup.ReplaceChild(_Card, equationGroupElement.card);
                         return true;
                     }
                 }
@@ -57,10 +57,10 @@ namespace TalreLin.Algebra.Core.Equations {
         /// Flattens nested sums, e.g. a - (b - c) becomes a - b + c. The loop breaks after each
         /// merge because the list changed, then rescans until no sum is left.
         /// </summary>
-        public static bool SimplifyAddAdd(Card _card) {
+        public static bool SimplifyAddAdd(Card _Card) {
             bool result = false;
-            if (_card.GetType() == typeof(CardGroupAdd)) {
-                CardGroupAdd cardGroupAdd = (CardGroupAdd)_card;
+            if (_Card.GetType() == typeof(CardGroupAdd)) {
+                CardGroupAdd cardGroupAdd = (CardGroupAdd)_Card;
                 bool changed = true;
                 while (changed) {
                     changed = false;
@@ -87,16 +87,16 @@ namespace TalreLin.Algebra.Core.Equations {
             return result;
         }
 
-        public static bool SimplifyOnlyMult(Card _card) {
-            if (_card.GetType() == typeof(CardGroupMult)) {
-                CardGroupMult cardGroupMult = (CardGroupMult)_card;
+        public static bool SimplifyOnlyMult(Card _Card) {
+            if (_Card.GetType() == typeof(CardGroupMult)) {
+                CardGroupMult cardGroupMult = (CardGroupMult)_Card;
                 if (cardGroupMult.elements.Count == 1) {
                     CardGroup.EquationGroupElement equationGroupElement = cardGroupMult.elements[0];
                     if (equationGroupElement.positive) {
-                        CardGroup cardGroup = (CardGroup)_card.parent;
-                        equationGroupElement.card.localRect.x = _card.localRect.x;
-                        equationGroupElement.card.localRect.y = _card.localRect.y;
-                        cardGroup.ReplaceChild(_card, equationGroupElement.card);
+                        CardGroup cardGroup = (CardGroup)_Card.parent;
+                        equationGroupElement.card.localRect.x = _Card.localRect.x;
+                        equationGroupElement.card.localRect.y = _Card.localRect.y;
+                        cardGroup.ReplaceChild(_Card, equationGroupElement.card);
                         return true;
                     }
                 }
@@ -108,10 +108,10 @@ namespace TalreLin.Algebra.Core.Equations {
         /// Same flattening for products. Factors of a group with a false flag get their flags
         /// flipped.
         /// </summary>
-        public static bool SimplifyMultMult(Card _card) {
+        public static bool SimplifyMultMult(Card _Card) {
             bool result = false;
-            if (_card.GetType() == typeof(CardGroupMult)) {
-                CardGroupMult cardGroupMult = (CardGroupMult)_card;
+            if (_Card.GetType() == typeof(CardGroupMult)) {
+                CardGroupMult cardGroupMult = (CardGroupMult)_Card;
                 bool changed = true;
                 while (changed) {
                     changed = false;
@@ -140,10 +140,10 @@ namespace TalreLin.Algebra.Core.Equations {
         /// The first number found accumulates the others and each merged number is removed, e.g. 3
         /// + 5 - 2 becomes 8, then 6. Rescans after every merge.
         /// </summary>
-        public static bool SimplifyAddNum(Card _card) {
+        public static bool SimplifyAddNum(Card _Card) {
             bool result = false;
-            if (_card.GetType() == typeof(CardGroupAdd)) {
-                CardGroupAdd cardGroupAdd = (CardGroupAdd)_card;
+            if (_Card.GetType() == typeof(CardGroupAdd)) {
+                CardGroupAdd cardGroupAdd = (CardGroupAdd)_Card;
                 bool changed = true;
                 CardGroup.EquationGroupElement equationGroupElement = null;
                 while (changed) {
@@ -176,10 +176,10 @@ namespace TalreLin.Algebra.Core.Equations {
         /// Bubble passes move elements with a false flag after the positive ones and keep the
         /// relative order within each side. Repeats until a pass makes no swap.
         /// </summary>
-        public static bool ReorderMult(Card _card) {
+        public static bool ReorderMult(Card _Card) {
             bool result = false;
-            if (_card.GetType() == typeof(CardGroupMult)) {
-                CardGroupMult cardGroupMult = (CardGroupMult)_card;
+            if (_Card.GetType() == typeof(CardGroupMult)) {
+                CardGroupMult cardGroupMult = (CardGroupMult)_Card;
                 bool changed = true;
                 while (changed) {
                     changed = false;
@@ -199,21 +199,21 @@ namespace TalreLin.Algebra.Core.Equations {
             return result;
         }
 
-        public static bool DoAllSimplification(Card _card) {
+        public static bool DoAllSimplification(Card _Card) {
             // Non-short-circuit | runs every step even after one reports a change.
-            return SimplifyOnlyAdd(_card) | SimplifyAddAdd(_card) | SimplifyOnlyMult(_card) | SimplifyMultMult(_card) | ReorderMult(_card);
+            return SimplifyOnlyAdd(_Card) | SimplifyAddAdd(_Card) | SimplifyOnlyMult(_Card) | SimplifyMultMult(_Card) | ReorderMult(_Card);
         }
 
         /// <summary>
         /// After any change, restarts from the first element because the tree may have been
         /// restructured. Returns true if anything changed.
         /// </summary>
-        public static bool DoAllSimplificationRecursive(CardGroup _group) {
+        public static bool DoAllSimplificationRecursive(CardGroup _Group) {
             bool changed = true;
             bool result = false;
             while (changed) {
                 changed = false;
-                foreach (CardGroup.EquationGroupElement current in _group.elements) {
+                foreach (CardGroup.EquationGroupElement current in _Group.elements) {
                     if (DoAllSimplification(current.card)) {
                         result = (changed = true);
                         break;
@@ -228,11 +228,11 @@ namespace TalreLin.Algebra.Core.Equations {
         }
 
         /// <summary>
-        /// Zeroes the local position of every descendant of _card, but not _card itself.
+        /// Zeroes the local position of every descendant of _Card, but not _Card itself.
         /// </summary>
-        public static void SetChildTo0(Card _card) {
-            if (_card.IsAGroup()) {
-                foreach (CardGroup.EquationGroupElement current in ((CardGroup)_card).elements) {
+        public static void SetChildTo0(Card _Card) {
+            if (_Card.IsAGroup()) {
+                foreach (CardGroup.EquationGroupElement current in ((CardGroup)_Card).elements) {
                     current.card.localRect.x = 0f;
                     current.card.localRect.y = 0f;
                     SetChildTo0(current.card);

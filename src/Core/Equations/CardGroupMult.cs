@@ -270,18 +270,18 @@ namespace TalreLin.Algebra.Core.Equations
         /// True only for the first card of the numerator or denominator, which is never drawn
         /// shifted behind its neighbour. Relies on m_LNumDen being current.
         /// </summary>
-        public bool CardIsOnTheLeft(Card _card)
+        public bool CardIsOnTheLeft(Card _Card)
         {
             if(m_LNumDen[0].Count > 0)
             {
-                if(_card == m_LNumDen[0][0])
+                if(_Card == m_LNumDen[0][0])
                 {
                     return true;
                 }
             }
             if (m_LNumDen[1].Count > 0)
             {
-                if (_card == m_LNumDen[1][0])
+                if (_Card == m_LNumDen[1][0])
                 {
                     return true;
                 }
@@ -606,18 +606,18 @@ namespace TalreLin.Algebra.Core.Equations
         /// Counts direct and nested matches by IsIdentical; nested CardGroupMult children are
         /// searched recursively.
         /// </summary>
-        public int CountCard(Card _card)
+        public int CountCard(Card _Card)
         {
             int l_count = 0;
             foreach (EquationGroupElement item in elements)
             {
-                if (item.card.IsIdentical(_card))
+                if (item.card.IsIdentical(_Card))
                 {
                     l_count++;
                 }
                 if (item.card.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    l_count += ((CardGroupMult)item.card).CountCard(_card);
+                    l_count += ((CardGroupMult)item.card).CountCard(_Card);
                 }
             }
             return l_count;

@@ -118,7 +118,7 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public int CountNbOverUnderInGroupOnLeftSide(bool _Positiv)
         {
-            CardGroupAdd l_cga = (CardGroupAdd)(m_LeftSide);
+            CardGroupAdd l_cga = m_LeftSide;
             int l_Num = 0;
             foreach (var item in l_cga.elements)
             {
@@ -141,7 +141,7 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public CardGroupMult FindGroupMultOnLeftSide()
         {
-            CardGroupAdd l_cga = (CardGroupAdd)(m_LeftSide);
+            CardGroupAdd l_cga = m_LeftSide;
             foreach (var item in l_cga.elements)
             {
                 if (item.card.GetType().Equals(typeof(CardGroupMult)))
@@ -155,7 +155,7 @@ namespace TalreLin.Algebra.Core.Equations
         public List<CardElementNumber> FindZeroesOnLeftSide()
         {
             List<CardElementNumber> l_Num = new List<CardElementNumber>();
-            CardGroupAdd l_cga = (CardGroupAdd)(m_LeftSide);
+            CardGroupAdd l_cga = m_LeftSide;
             foreach (var item in l_cga.elements)
             {
                 if (item.card.GetType().Equals(typeof(CardElementNumber)))
@@ -176,7 +176,7 @@ namespace TalreLin.Algebra.Core.Equations
         /// </summary>
         public int CountGroupMultOnRightSide()
         {
-            CardGroupAdd l_cga = (CardGroupAdd)(m_RightSide);
+            CardGroupAdd l_cga = m_RightSide;
             int l_Num = 0;
             l_cga.CountCard(ref l_Num, typeof(CardGroupMult));
 
@@ -184,7 +184,7 @@ namespace TalreLin.Algebra.Core.Equations
         }
         public int CountGroupMultWithGauffreOnRightSide()
         {
-            CardGroupAdd l_cga = (CardGroupAdd)(m_RightSide);
+            CardGroupAdd l_cga = m_RightSide;
             int l_Num = 0;
             foreach (var item in l_cga.elements)
             {

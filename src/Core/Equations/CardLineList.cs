@@ -261,12 +261,12 @@ namespace TalreLin.Algebra.Core.Equations
 
         public void DrawMainEqt(Board board)
         {
-            var meb = GetEquationLine();
+            var equationLine = GetEquationLine();
 
             m_IsInLine = board.isInLine;
 
-            OnGUIEqtGroup(meb.m_LeftSide, Vector2.zero, 1f);
-            OnGUIEqtGroup(meb.m_RightSide, Vector2.zero, 1f);
+            OnGUIEqtGroup(equationLine.m_LeftSide, Vector2.zero, 1f);
+            OnGUIEqtGroup(equationLine.m_RightSide, Vector2.zero, 1f);
 
             if (m_ShowEqual)
                 if (m_IsInLine)

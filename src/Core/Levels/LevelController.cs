@@ -149,9 +149,9 @@ namespace TalreLin.Algebra.Core.Levels
             return false;
         }
 
-        public Card FindXOneSide(CardGroupAdd mcga)
+        public Card FindXOneSide(CardGroupAdd side)
         {
-            foreach (var g in mcga.elements)
+            foreach (var g in side.elements)
             {
                 var b = g.card;
                 // This is an exact type match, so subclasses of CardElementString are never found.
@@ -183,14 +183,14 @@ namespace TalreLin.Algebra.Core.Levels
             eqt_line.m_RightSide.CountCard(card_x_list, CardPrototypeBank.CardKey);
             return card_x_list;
         }
-        private void OnGUIDrawOneChain(Card mcb, int _WhichChain)
+        private void OnGUIDrawOneChain(Card card, int _WhichChain)
         {
             // Textures are loaded lazily and cached. Index 0 loads chain01 and index 5 loads
             // chain06.
             if (m_ATexChain[_WhichChain] == null)
                 m_ATexChain[_WhichChain] = (Texture2D)Resources.Load(string.Format("Images/Fx/Chain/chain0{0}", _WhichChain + 1));
 
-            Rect chainRect = mcb.GetVisibleCardRect();
+            Rect chainRect = card.GetVisibleCardRect();
             // These offsets centre the zoomed texture on the card. With a texture 100 wide, a zoom
             // of 1 and a card 80 wide, the rect shifts left by 10 and becomes 100 wide.
             float sizeAdaptorTextureX  = (m_ATexChain[_WhichChain].width  * AppStatusManager.CardZoomFactor - chainRect.width);
@@ -203,12 +203,12 @@ namespace TalreLin.Algebra.Core.Levels
             GUI.DrawTexture(GUIUtility.AdaptToScreenR(chainRect), m_ATexChain[_WhichChain]);
         }
 
-        private void OnGUIDrawAllChain(Card mcb, int NbChain)
+        private void OnGUIDrawAllChain(Card card, int NbChain)
         {
             // The chain count is capped at the six loaded textures.
             var NBDataLen = Mathf.Min(NbChain, m_ATexChain.Length);
             for (var i = 0; i < NBDataLen; i++)
-                OnGUIDrawOneChain(mcb, i);
+                OnGUIDrawOneChain(card, i);
         }
 
         private void OnGUIDrawBoxChain()
@@ -629,10 +629,10 @@ namespace TalreLin.Algebra.Core.Levels
             radar.SetCenter(cardsX[0].globalRect.center);
             var is_left = CardIsOnLeftBoard(cardsX[0]);
             var eqt_line = GetEquationLine();
-            CardGroupAdd mcga = is_left ? eqt_line.m_LeftSide : eqt_line.m_RightSide;
+            CardGroupAdd side = is_left ? eqt_line.m_LeftSide : eqt_line.m_RightSide;
             var is_on_top = CardIsOnTopOfBoard(cardsX[0]);
             var a_list_of_blocks = new List<Rect>();
-            foreach (var g in mcga.elements)
+            foreach (var g in side.elements)
             {
                 if (is_on_top)
                 {
@@ -650,8 +650,8 @@ namespace TalreLin.Algebra.Core.Levels
                         a_list_of_blocks.Add(g.card.GetVisibleCardRect());
                     else
                     {
-                        var mcga1 = (CardGroup)g.card;
-                        foreach (var g1 in mcga1.elements)
+                        var group = (CardGroup)g.card;
+                        foreach (var g1 in group.elements)
                         {
                             if (g1.card != cardsX[0])
                                 a_list_of_blocks.Add(g1.card.GetVisibleCardRect());
@@ -723,11 +723,11 @@ namespace TalreLin.Algebra.Core.Levels
             OnGUIDrawBoxChain();
             for (var i = 0; i < cardGroupDeck.Count(); i++)
             {
-                Card mcb = cardGroupDeck.Get(i);
-                mcb.DrawCard(new Vector2(0, 0), new Vector2(1, 1));
+                Card card = cardGroupDeck.Get(i);
+                card.DrawCard(new Vector2(0, 0), new Vector2(1, 1));
             }
-            foreach (var mcb in cards)
-                mcb.DrawCard(new Vector2(0, 0), new Vector2(1, 1));
+            foreach (var card in cards)
+                card.DrawCard(new Vector2(0, 0), new Vector2(1, 1));
 
             // OnGUI runs several times per frame. The snap display is drawn only on the first call
             // after an Update, when the pass counters differ.

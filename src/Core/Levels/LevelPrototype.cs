@@ -143,7 +143,7 @@ namespace TalreLin.Algebra.Core.Levels
         /// Each element's decoded position is written into its card's localRect. Brackets are
         /// rechecked after every single add, not once at the end.
         /// </summary>
-        private void EquationFromLStringPos(ref CardGroupAdd _mcga, List<StringPos> _LSP)
+        private void EquationFromLStringPos(ref CardGroupAdd _Group, List<StringPos> _LSP)
         {
             foreach (StringPos sp in _LSP)
             {
@@ -154,8 +154,8 @@ namespace TalreLin.Algebra.Core.Levels
                 ege.card.localRect.x = sp.position.x;
                 ege.card.localRect.y = sp.position.y;
 
-                _mcga.elements.Add(ege);
-                _mcga.CheckBrackets();
+                _Group.elements.Add(ege);
+                _Group.CheckBrackets();
             }
         }
 

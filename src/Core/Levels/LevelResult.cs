@@ -89,13 +89,13 @@ namespace TalreLin.Algebra.Core.Levels
 
             if (cardIsOnLeftSide)
             {
-                playerSolution = (CardGroupAdd)levelController.GetEquationLine().m_RightSide;
-                emptySide = (CardGroupAdd)levelController.GetEquationLine().m_LeftSide;
+                playerSolution = levelController.GetEquationLine().m_RightSide;
+                emptySide = levelController.GetEquationLine().m_LeftSide;
             }
             else
             {
-                playerSolution = (CardGroupAdd)levelController.GetEquationLine().m_LeftSide;
-                emptySide = (CardGroupAdd)levelController.GetEquationLine().m_RightSide;
+                playerSolution = levelController.GetEquationLine().m_LeftSide;
+                emptySide = levelController.GetEquationLine().m_RightSide;
             }
 
             bestSolution = levelController.levelPrototype.bestSolution;
