@@ -193,12 +193,12 @@ namespace TalreLin.Algebra.Core
 			
 			string path = "Sons/" + musicFileName;
 			
-			AudioClip retVal = (AudioClip)Resources.Load(path);
+			AudioClip clip = (AudioClip)Resources.Load(path);
 			
-			if(retVal == null)			
+			if(clip == null)			
 				throw new Exception("Sound resource " + path + " not found");
 			
-			return(retVal);
+			return(clip);
 		}
 		
 		//--------------------------------------------------------------------------------------------------------
@@ -447,10 +447,10 @@ namespace TalreLin.Algebra.Core
 			{
 				GUI.DrawTexture (DragonPos, dragonBottomText, ScaleMode.ScaleToFit);
 				
-				GUISkin s = GUI.skin;
+				GUISkin oldSkin = GUI.skin;
 				GUI.skin = aq.GetFontTuto(2);
 				GUI.Label( DragonPos, (currentLevelIndex+1).ToString());
-				GUI.skin = s;
+				GUI.skin = oldSkin;
 			}
 				
 			switch( state )

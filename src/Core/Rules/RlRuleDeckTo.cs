@@ -96,9 +96,9 @@ namespace TalreLin.Algebra.Core.Rules
 
 		public override void ExecuteDragMove(MouseController.Evt _Evt, ref int PriorityFound)
 		{
-			Vector2 m_Pos = _Evt.m_Pos;
+			Vector2 pos = _Evt.m_Pos;
 			m_SnapGauffre = false;
-			Card card = LevelController.Instance.FindNearestCardAtPos(m_Pos, m_SnappingRadius);
+			Card card = LevelController.Instance.FindNearestCardAtPos(pos, m_SnappingRadius);
 			// A snap needs a card on top of the board, of the same type and with the opposite
 			// value. In the mirror step it must also be on the target side.
 			if (card != null && LevelController.Instance.CardIsOnTopOfBoard(card) && card.GetType().Equals(RlRuleMgr.instance.dragCard.GetType()) && card.IsOppositeValue(RlRuleMgr.instance.dragCard) && (!RlRuleMgr.instance.IsInsideNonAutoState() || LevelController.Instance.CardIsOnLeftBoard(card) == m_NonAutoTargetIsOnLeftSide))
@@ -111,7 +111,7 @@ namespace TalreLin.Algebra.Core.Rules
 			}
 			// This check runs after the card check, so the target rect wins when both match and
 			// the card snap and its highlight are cleared.
-			if (m_ShowGauffre && GeometryUtility.RectContainsPnt(m_RectGauffre, m_Pos, m_SnappingRadius))
+			if (m_ShowGauffre && GeometryUtility.RectContainsPnt(m_RectGauffre, pos, m_SnappingRadius))
 			{
 				m_SnapGauffre = true;
 				if (m_CardSnapped != null)
@@ -128,21 +128,21 @@ namespace TalreLin.Algebra.Core.Rules
 		{
 			// Blend factor per frame. At 60 fps it is about 0.167, so the dragged card closes
 			// about a sixth of the remaining gap to the snap position each frame.
-			float num = Time.deltaTime * 10f;
-			Vector2 m_Pos = _Evt.m_Pos;
+			float blend = Time.deltaTime * 10f;
+			Vector2 pos = _Evt.m_Pos;
 			if (m_SnapGauffre)
 			{
-				if (GeometryUtility.RectContainsPnt(m_RectGauffre, m_Pos, m_SnappingRadius))
+				if (GeometryUtility.RectContainsPnt(m_RectGauffre, pos, m_SnappingRadius))
 				{
-					RlRuleMgr.instance.dragCard.localRect.x = RlRuleMgr.instance.dragCard.localRect.x * (1f - num) + m_RectGauffre.x * num;
-					RlRuleMgr.instance.dragCard.localRect.y = RlRuleMgr.instance.dragCard.localRect.y * (1f - num) + m_RectGauffre.y * num;
+					RlRuleMgr.instance.dragCard.localRect.x = RlRuleMgr.instance.dragCard.localRect.x * (1f - blend) + m_RectGauffre.x * blend;
+					RlRuleMgr.instance.dragCard.localRect.y = RlRuleMgr.instance.dragCard.localRect.y * (1f - blend) + m_RectGauffre.y * blend;
 					return;
 				}
 			}
-			else if (LevelController.Instance.FindNearestCardAtPos(m_Pos, m_SnappingRadius) == m_CardSnapped)
+			else if (LevelController.Instance.FindNearestCardAtPos(pos, m_SnappingRadius) == m_CardSnapped)
 			{
-				RlRuleMgr.instance.dragCard.localRect.x = RlRuleMgr.instance.dragCard.localRect.x * (1f - num) + m_CardSnapped.globalRect.x * num;
-				RlRuleMgr.instance.dragCard.localRect.y = RlRuleMgr.instance.dragCard.localRect.y * (1f - num) + m_CardSnapped.globalRect.y * num;
+				RlRuleMgr.instance.dragCard.localRect.x = RlRuleMgr.instance.dragCard.localRect.x * (1f - blend) + m_CardSnapped.globalRect.x * blend;
+				RlRuleMgr.instance.dragCard.localRect.y = RlRuleMgr.instance.dragCard.localRect.y * (1f - blend) + m_CardSnapped.globalRect.y * blend;
 				return;
 			}
 			// The pointer has left the snap area, so the selection highlight and the snapped rule
@@ -165,26 +165,26 @@ namespace TalreLin.Algebra.Core.Rules
 				AudioManager.PlayClip2D((AudioClip)Resources.Load("Sons/SndEff_Abort"), 1f);
 				return false;
 			}
-			Vector2 vector = _Evt.m_Pos;
+			Vector2 dropPos = _Evt.m_Pos;
 			Card card = RlRuleMgr.instance.dragCard.Clone();
 			// Shifts the drop point so the card is centred on the pointer. For example, a width of
 			// 100 and offsetX of 10 move it left by 100/2 - 10/2 = 45.
-			vector.x -= card.globalRect.width / 2f - card.offsetX / 2;
-			vector.y -= card.globalRect.height / 2f - card.offsetY / 2;
+			dropPos.x -= card.globalRect.width / 2f - card.offsetX / 2;
+			dropPos.y -= card.globalRect.height / 2f - card.offsetY / 2;
 			ActionStandard.ActionSerie actionSerie = new ActionStandard.ActionSerie();
 			ActionStandard.ActionPlaySound action = ActionStandard.ActionPlaySound.CreatePlaySoundDefault("Sons/SndEff_D_DeckToAdd");
-			bool m_IsOnLeftSide;
+			bool isOnLeftSide;
 			if (m_SnapGauffre)
 			{
 				// A drop on the target rect goes to the stored target side, not to the side under
 				// the pointer.
-				m_IsOnLeftSide = m_NonAutoTargetIsOnLeftSide;
+				isOnLeftSide = m_NonAutoTargetIsOnLeftSide;
 			}
 			else
 			{
-				m_IsOnLeftSide = Board.instance.IsInBoardLeft(_Evt.m_Pos);
+				isOnLeftSide = Board.instance.IsInBoardLeft(_Evt.m_Pos);
 			}
-			ActionCard.ActionCardAddToBoard action2 = new ActionCard.ActionCardAddToBoard(card, vector, m_IsOnLeftSide, false);
+			ActionCard.ActionCardAddToBoard action2 = new ActionCard.ActionCardAddToBoard(card, dropPos, isOnLeftSide, false);
 			actionSerie.AddAction(action);
 			actionSerie.AddAction(action2);
 			StartAction(actionSerie);
@@ -198,11 +198,11 @@ namespace TalreLin.Algebra.Core.Rules
 				return false;
 			}
 			Card dragCard = RlRuleMgr.instance.dragCard;
-			bool flag = Board.instance.IsInBoardLeft(_Evt.m_Pos);
+			bool dropIsOnLeft = Board.instance.IsInBoardLeft(_Evt.m_Pos);
 			m_NonAutoEvtPos = _Evt.m_Pos;
 			m_NonAutoCard = dragCard.Clone();
 			// The mirror step must happen on the side opposite the first drop.
-			m_NonAutoTargetIsOnLeftSide = !flag;
+			m_NonAutoTargetIsOnLeftSide = !dropIsOnLeft;
 			if (m_IsAutomatic)
 			{
 				ShowSolution();
@@ -256,10 +256,10 @@ namespace TalreLin.Algebra.Core.Rules
 			StartAction(actionSerie);
 			// Side and position are read after the destroy call and reused for the zero card that
 			// replaces the cancelled pair.
-			bool m_IsOnLeftSide = LevelController.Instance.CardIsOnLeftBoard(_Card);
-			Vector2 m_Pos = _Card.GetGlobalPos();
+			bool isOnLeftSide = LevelController.Instance.CardIsOnLeftBoard(_Card);
+			Vector2 pos = _Card.GetGlobalPos();
 			// Opposite values cancel, so a card with value 0 takes the place of the snapped card.
-			ActionCard.ActionCardAddToBoard action = new ActionCard.ActionCardAddToBoard(new CardElementNumber(0f, RlRuleMgr.GetPreferredCardType()), m_Pos, m_IsOnLeftSide, false);
+			ActionCard.ActionCardAddToBoard action = new ActionCard.ActionCardAddToBoard(new CardElementNumber(0f, RlRuleMgr.GetPreferredCardType()), pos, isOnLeftSide, false);
 			StartAction(action);
 			StartAction(ActionStandard.ActionPlaySound.CreatePlaySoundDefault("Sons/SndEff_A_XmXTo0"));
 		}
@@ -485,10 +485,10 @@ namespace TalreLin.Algebra.Core.Rules
 				Rect visibleCardRect2 = m_RSTFound.m_SnapToSee.GetVisibleCardRect();
 				// Centres a bar of reduced height. For example, height 100 with ratio 0.8 gives
 				// 80, and y moves down by 10.
-				float num = visibleCardRect.height * GUIUtility.GetScreenRefRatio();
-				visibleCardRect.y += (visibleCardRect.height - num) / 2f;
-				float num2 = visibleCardRect2.height * GUIUtility.GetScreenRefRatio();
-				visibleCardRect2.y += (visibleCardRect2.height - num2) / 2f;
+				float reducedHeight = visibleCardRect.height * GUIUtility.GetScreenRefRatio();
+				visibleCardRect.y += (visibleCardRect.height - reducedHeight) / 2f;
+				float reducedHeight2 = visibleCardRect2.height * GUIUtility.GetScreenRefRatio();
+				visibleCardRect2.y += (visibleCardRect2.height - reducedHeight2) / 2f;
 				m_MultDivResources.DrawDivisionBarBetween(visibleCardRect, visibleCardRect2, m_RSTFound.m_AssociatedCard.globalScale);
 				m_Logger.Debug("DrawDivisionBar {0} == {1} == {2}", m_RSTFound, visibleCardRect, visibleCardRect2);
 			}
@@ -524,8 +524,8 @@ namespace TalreLin.Algebra.Core.Rules
 					_RectRight = m_RSTFound.m_AssociatedCard.GetVisibleCardRect();
 					_RectLeft = m_RSTFound.m_FinalTarget;
 				}
-				Rect m_Size = CardMultiplicationDivisionUtility.DrawMultiplyButtonBetween(_RectLeft, _RectRight, m_RSTFound.m_AssociatedCard.globalScale);
-				m_Logger.Debug("DrawMultiplyBouton {0} == {1} == {2} == {3}", m_RSTFound, _RectLeft, _RectRight, m_Size);
+				Rect buttonRect = CardMultiplicationDivisionUtility.DrawMultiplyButtonBetween(_RectLeft, _RectRight, m_RSTFound.m_AssociatedCard.globalScale);
+				m_Logger.Debug("DrawMultiplyBouton {0} == {1} == {2} == {3}", m_RSTFound, _RectLeft, _RectRight, buttonRect);
 			}
 		}
 	}

@@ -86,55 +86,55 @@ namespace TalreLin.Algebra.Core.Rules
         }
 
         //---------------------------------------------------------------------------
-        private void AddSnapTargetSide(Card mcb, Card _CardMoving)
+        private void AddSnapTargetSide(Card side, Card _CardMoving)
         {
-            CardGroupAdd gcb = (CardGroupAdd) mcb;
+            CardGroupAdd sideGroup = (CardGroupAdd) side;
             // Counts every term on this side, including terms already done. The done count must
             // reach this total before the move ends.
-            m_NbNonAutoToDo += gcb.Count();
-            for (int i = 0; i < gcb.Count(); ++i)
+            m_NbNonAutoToDo += sideGroup.Count();
+            for (int i = 0; i < sideGroup.Count(); ++i)
             {
-                Card mcbChild = gcb.Get(i);
+                Card child = sideGroup.Get(i);
 
-                if (IsCardAlreadyDone(mcbChild))
+                if (IsCardAlreadyDone(child))
                 {
                     continue;
                 }
 
-                if (mcbChild.GetType().Equals(typeof(CardGroupMult)))
+                if (child.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult gcbChild = (CardGroupMult) mcbChild;
-                    gcbChild.ComputeLRectInter();
+                    CardGroupMult childProduct = (CardGroupMult) child;
+                    childProduct.ComputeLRectInter();
 
-                    for (int j = 0; j < gcbChild.m_LRInter[m_KSide].Count; j++)
+                    for (int j = 0; j < childProduct.m_LRInter[m_KSide].Count; j++)
                     {
-                        RegisterSnapTarget(new RlSnapTarget(gcbChild.m_LRInter[m_KSide][j], this, gcbChild,
+                        RegisterSnapTarget(new RlSnapTarget(childProduct.m_LRInter[m_KSide][j], this, childProduct,
                             RlSnapTarget.Orientation.Complete));
                     }
                 }
                 else
                 {
                     bool isOpposite = false;
-                    if (mcbChild.IsOppositeValue(_CardMoving))
+                    if (child.IsOppositeValue(_CardMoving))
                     {
                         isOpposite = true;
                     }
 
                     if (m_IsPositiv)
                     {
-                        RlSnapTarget target = new RlSnapTarget(LeftOf(mcbChild), this, mcbChild,
+                        RlSnapTarget target = new RlSnapTarget(LeftOf(child), this, child,
                             (isOpposite ? RlSnapTarget.Orientation.CancelLeft : default(RlSnapTarget.Orientation)));
-                        target.SetFinalTarget(LeftOf(mcbChild));
+                        target.SetFinalTarget(LeftOf(child));
                         RegisterSnapTarget(target);
 
-                        target = new RlSnapTarget(RightOf(mcbChild), this, mcbChild,
+                        target = new RlSnapTarget(RightOf(child), this, child,
                             (isOpposite ? RlSnapTarget.Orientation.CancelRight : default(RlSnapTarget.Orientation)));
-                        target.SetFinalTarget(RightOf(mcbChild));
+                        target.SetFinalTarget(RightOf(child));
                         RegisterSnapTarget(target);
                     }
                     else
                     {
-                        RegisterSnapTarget(new RlSnapTarget(Under(mcbChild), this, mcbChild,
+                        RegisterSnapTarget(new RlSnapTarget(Under(child), this, child,
                             isOpposite ? RlSnapTarget.Orientation.CancelTop :
                             default(RlSnapTarget.Orientation)));
                     }
@@ -217,13 +217,13 @@ namespace TalreLin.Algebra.Core.Rules
             {
                 if (m_LastSelected.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult cgm = (CardGroupMult)m_LastSelected;
-                    foreach (CardGroup.EquationGroupElement geco in cgm.elements)
+                    CardGroupMult product = (CardGroupMult)m_LastSelected;
+                    foreach (CardGroup.EquationGroupElement element in product.elements)
                     {
-                        if (geco.card == m_EmptySlot)
+                        if (element.card == m_EmptySlot)
                         {
-                            cgm.elements.Remove(geco);
-                            cgm.localRect.x = m_LastStartPosX;
+                            product.elements.Remove(element);
+                            product.localRect.x = m_LastStartPosX;
                             m_LastSelected = null;
                             m_LastPosition = -1;
                             break;
@@ -245,20 +245,20 @@ namespace TalreLin.Algebra.Core.Rules
             {
                 if (m_LastSelected.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult cgm = (CardGroupMult)m_LastSelected;
-                    foreach (CardGroup.EquationGroupElement geco in cgm.elements)
+                    CardGroupMult product = (CardGroupMult)m_LastSelected;
+                    foreach (CardGroup.EquationGroupElement element in product.elements)
                     {
-                        if (geco.card == m_EmptySlot)
+                        if (element.card == m_EmptySlot)
                         {
-                            geco.card.localScale.x = _HowMuch;
+                            element.card.localScale.x = _HowMuch;
                             // Blends the group's x from its start position to its goal as the slot
                             // grows. For example, start 10, goal 4 and _HowMuch 0.5 give 7. The
                             // empty slot's target is then pushed by whatever distance is still
                             // left, so the dragged card heads for where the slot will end up.
-                            cgm.localRect.x = m_LastStartPosX * (1.0f - _HowMuch) + _HowMuch * m_LastGoalPosX;
-                            float diff = m_LastGoalPosX - cgm.localRect.x;
-                            m_EmptySlotTarget.x = geco.card.globalRect.x + diff;
-                            m_EmptySlotTarget.y = geco.card.globalRect.y;
+                            product.localRect.x = m_LastStartPosX * (1.0f - _HowMuch) + _HowMuch * m_LastGoalPosX;
+                            float diff = m_LastGoalPosX - product.localRect.x;
+                            m_EmptySlotTarget.x = element.card.globalRect.x + diff;
+                            m_EmptySlotTarget.y = element.card.globalRect.y;
                             break;
                         }
                     }
@@ -266,19 +266,19 @@ namespace TalreLin.Algebra.Core.Rules
             }
         }
 
-        private Rect ReplaceInter(Card _mcb)
+        private Rect ReplaceInter(Card _Card)
         {
             if (m_LastSelected != null)
             {
                 if (m_LastSelected.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult cgm = (CardGroupMult)m_LastSelected;
-                    foreach (CardGroup.EquationGroupElement geco in cgm.elements)
+                    CardGroupMult product = (CardGroupMult)m_LastSelected;
+                    foreach (CardGroup.EquationGroupElement element in product.elements)
                     {
-                        if (geco.card == m_EmptySlot)
+                        if (element.card == m_EmptySlot)
                         {
-                            Rect originalRect = geco.card.globalRect;
-                            geco.card = _mcb;
+                            Rect originalRect = element.card.globalRect;
+                            element.card = _Card;
                             m_LastSelected = null;
                             m_LastPosition = -1;
                             return originalRect;
@@ -292,7 +292,7 @@ namespace TalreLin.Algebra.Core.Rules
 
         private CardGroupMult TransformCardIntoGroupMult(Card _Target, Card _CardToAdd, bool _PutOnLeft)
         {
-            CardGroupMult cgm = null;
+            CardGroupMult product = null;
             int nbLevel = _Target.CountLevel();
             // The term's ancestor two levels below its depth must be a CardGroup, or this cast
             // throws. The element that holds the term's top card is replaced by a new product
@@ -300,18 +300,18 @@ namespace TalreLin.Algebra.Core.Rules
             CardGroup cardParent = (CardGroup)(_Target.GetParent(nbLevel - 2));
             Card cardFound = _Target.GetParent(nbLevel - 3);
 
-            foreach (CardGroup.EquationGroupElement geco in cardParent.elements)
+            foreach (CardGroup.EquationGroupElement element in cardParent.elements)
             {
-                if (geco.card == cardFound)
+                if (element.card == cardFound)
                 {
-                    cgm = new CardGroupMult();
-                    cgm.localRect.x = cardFound.localRect.x;
-                    cgm.localRect.y = cardFound.localRect.y;
+                    product = new CardGroupMult();
+                    product.localRect.x = cardFound.localRect.x;
+                    product.localRect.y = cardFound.localRect.y;
                     // The group takes the card's scale divided by the zoom, and the card is reset
                     // to the zoom. The on-screen size therefore stays the same: scale 2 with zoom
                     // 2 gives a group scale of 1 and a child scale of 2.
-                    cgm.localScale.x = cardFound.localScale.x / AppStatusManager.CardZoomFactor;
-                    cgm.localScale.y = cardFound.localScale.y / AppStatusManager.CardZoomFactor;
+                    product.localScale.x = cardFound.localScale.x / AppStatusManager.CardZoomFactor;
+                    product.localScale.y = cardFound.localScale.y / AppStatusManager.CardZoomFactor;
                     cardFound.localRect.x = 0;
                     cardFound.localRect.y = 0;
                     cardFound.localScale = AppStatusManager.GetCardZoomVector();
@@ -319,17 +319,17 @@ namespace TalreLin.Algebra.Core.Rules
                     // shows on its left or its right.
                     if (_PutOnLeft && _CardToAdd != null)
                     {
-                        cgm.Add(_CardToAdd, m_IsPositiv, false);
+                        product.Add(_CardToAdd, m_IsPositiv, false);
                     }
-                    cgm.Add(cardFound, true, false);
+                    product.Add(cardFound, true, false);
                     if (!_PutOnLeft && _CardToAdd != null)
                     {
-                        cgm.Add(_CardToAdd, m_IsPositiv, false);
+                        product.Add(_CardToAdd, m_IsPositiv, false);
                     }
-                    geco.card = cgm;
+                    element.card = product;
                 }
             }
-            return cgm;
+            return product;
         }
 
         public override void ExecuteDragMove(Evt _Evt, ref int _PriorityFound)
@@ -366,12 +366,12 @@ namespace TalreLin.Algebra.Core.Rules
                 }
                 if (target.m_AssociatedCard.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult cgm = (CardGroupMult)target.m_AssociatedCard;
-                    int pos = cgm.FindRectInter(m_KSide, target.m_SnapToSee.localRect);
+                    CardGroupMult product = (CardGroupMult)target.m_AssociatedCard;
+                    int pos = product.FindRectInter(m_KSide, target.m_SnapToSee.localRect);
                     //
                     // if the card moved is not on the shown target.
                     //
-                    if (m_LastSelected != cgm)
+                    if (m_LastSelected != product)
                     {
                         RemoveInter();
                         if (pos >= 0)
@@ -379,29 +379,29 @@ namespace TalreLin.Algebra.Core.Rules
                             // Only one empty slot exists per rule instance, and RemoveInter,
                             // ResizeInter and ReplaceInter find it by reference. That is why
                             // RemoveInter runs first, to clear any slot left in another group.
-                            CardGroup.EquationGroupElement geco = new CardGroup.EquationGroupElement(m_IsPositiv, m_EmptySlot);
-                            cgm.elements.Insert(pos, geco);
+                            CardGroup.EquationGroupElement element = new CardGroup.EquationGroupElement(m_IsPositiv, m_EmptySlot);
+                            product.elements.Insert(pos, element);
                             Rect resultingrect = m_EmptySlot.GetVisibleCardRect();
-                            m_LastStartPosX = cgm.localRect.x;
+                            m_LastStartPosX = product.localRect.x;
                             // The group shifts left only when the row that receives the new card
                             // is at least as wide as the other row, or for a divisor, at most as
                             // wide. Otherwise its centring does not change and the goal stays
                             // where it is.
-                            if ((m_IsPositiv && (cgm.m_RNum.width >= cgm.m_RDen.width)) ||
-                                ((!m_IsPositiv && (cgm.m_RNum.width <= cgm.m_RDen.width))))
+                            if ((m_IsPositiv && (product.m_RNum.width >= product.m_RDen.width)) ||
+                                ((!m_IsPositiv && (product.m_RNum.width <= product.m_RDen.width))))
                             {
                                 // Shifts the group left by half the slot width in global scale. A
                                 // slot 40 wide at scale 0.5 moves the group by 10.
-                                m_LastGoalPosX = cgm.localRect.x - resultingrect.width / 2 * cgm.globalScale.x;
+                                m_LastGoalPosX = product.localRect.x - resultingrect.width / 2 * product.globalScale.x;
                             }
                             else
                             {
-                                m_LastGoalPosX = cgm.localRect.x;
+                                m_LastGoalPosX = product.localRect.x;
                             }
                             m_LastStartTime = Time.time;
-                            m_LastSelected = cgm;
+                            m_LastSelected = product;
                             m_LastPosition = pos;
-                            if (cgm.InterIsOnBorder(m_KSide, target.m_SnapToSee.localRect))
+                            if (product.InterIsOnBorder(m_KSide, target.m_SnapToSee.localRect))
                             {
                                 // At a group border nothing needs to slide apart, so the gap opens
                                 // near instantly.
@@ -417,9 +417,9 @@ namespace TalreLin.Algebra.Core.Rules
                     {
                         // The same empty-slot element is moved to the new gap instead of inserting
                         // a second one, so a group never holds more than one slot.
-                        CardGroup.EquationGroupElement geco = cgm.elements[m_LastPosition];
-                        cgm.elements.RemoveAt(m_LastPosition);
-                        cgm.elements.Insert(pos, geco);
+                        CardGroup.EquationGroupElement element = product.elements[m_LastPosition];
+                        product.elements.RemoveAt(m_LastPosition);
+                        product.elements.Insert(pos, element);
                         m_LastPosition = pos;
                     }
                 }
@@ -531,7 +531,7 @@ namespace TalreLin.Algebra.Core.Rules
 
         private void AddTheCardToBoard()
         {
-            CardGroupMult cgm = null;
+            CardGroupMult product = null;
 
             if (m_IsNonAutoFinished)
             {
@@ -561,7 +561,7 @@ namespace TalreLin.Algebra.Core.Rules
             }
             else if (m_RSTFound != null)
             {
-                Card mcb = CloneWithResetLocalPos(m_CardStart);
+                Card clone = CloneWithResetLocalPos(m_CardStart);
                 if (m_IsNonAutoFinished)
                 {
                     if (m_RSTFound.m_AssociatedCard.GetVisibleCardRect().x <
@@ -570,8 +570,8 @@ namespace TalreLin.Algebra.Core.Rules
                         m_GauffreFromLeft = false;
                     }
                 }
-                cgm = TransformCardIntoGroupMult(m_RSTFound.m_AssociatedCard, mcb, m_GauffreFromLeft);
-                m_LNonAutoCardDone.Add(cgm);
+                product = TransformCardIntoGroupMult(m_RSTFound.m_AssociatedCard, clone, m_GauffreFromLeft);
+                m_LNonAutoCardDone.Add(product);
             }
             m_NbNonAutoDone++;
             // The move is finished once one card has been placed for each term counted when the
@@ -599,7 +599,7 @@ namespace TalreLin.Algebra.Core.Rules
                 foreach (RlSnapTarget rst in m_LSnapTarget)
                 {
                     if ((rst.m_AssociatedCard == m_RSTFound.m_AssociatedCard) ||
-                        (rst.m_AssociatedCard == m_LastSelected) || (rst.m_AssociatedCard == cgm))
+                        (rst.m_AssociatedCard == m_LastSelected) || (rst.m_AssociatedCard == product))
                     {
                         m_LSnapTarget.Remove(rst);
                         removeIf = true;
@@ -641,32 +641,32 @@ namespace TalreLin.Algebra.Core.Rules
             {
                 if (!rst.m_IsActive) continue;
 
-                Card mcb = rst.m_AssociatedCard;
-                CardElementString mcbGauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
+                Card associated = rst.m_AssociatedCard;
+                CardElementString gauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
 
-                if (mcb.GetType().Equals(typeof(CardGroupMult)))
+                if (associated.GetType().Equals(typeof(CardGroupMult)))
                 {
-                    CardGroupMult mcbcgm = (CardGroupMult)mcb;
+                    CardGroupMult associatedProduct = (CardGroupMult)associated;
                     // A divide rule places its marker with the opposite sign flag, so the marker
                     // sits where the divisor will go.
                     if (GetType().Equals(typeof(RlRuleDeckToDiv)))
                     {
-                        mcbcgm.Add(mcbGauffre, false, m_GauffreFromLeft);
+                        associatedProduct.Add(gauffre, false, m_GauffreFromLeft);
                     }
                     else
                     {
-                        mcbcgm.Add(mcbGauffre, true, m_GauffreFromLeft);
+                        associatedProduct.Add(gauffre, true, m_GauffreFromLeft);
                     }
                 }
                 else
                 {
-                    TransformCardIntoGroupMult(mcb, mcbGauffre, m_GauffreFromLeft);
+                    TransformCardIntoGroupMult(associated, gauffre, m_GauffreFromLeft);
                 }
 
                 // From here the target points at the marker card, so the later replacement swaps
                 // the marker out for the real card.
-                rst.m_AssociatedCard = mcbGauffre;
-                rst.m_SnapToSee = mcbGauffre;
+                rst.m_AssociatedCard = gauffre;
+                rst.m_SnapToSee = gauffre;
             }
         }
 

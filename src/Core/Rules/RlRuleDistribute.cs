@@ -14,29 +14,29 @@ namespace TalreLin.Algebra.Core.Rules
     {
         public CardGroupAdd m_ParentAdd;
 
-        public void FindSnapTargetForDistribution(Card mcb)
+        public void FindSnapTargetForDistribution(Card card)
         {
             // Only a non-group card sitting directly in a product can be distributed; anything
             // else offers no targets.
-            if (mcb.parent == null)
+            if (card.parent == null)
             {
                 return;
             }
-            if (!mcb.parent.GetType().Equals(typeof(CardGroupMult)))
+            if (!card.parent.GetType().Equals(typeof(CardGroupMult)))
             {
                 return;
             }
-            if (mcb.IsAGroup())
+            if (card.IsAGroup())
             {
                 return;
             }
-            CardGroupMult parentAsMult = (CardGroupMult)mcb.parent;
+            CardGroupMult parentAsMult = (CardGroupMult)card.parent;
             for (int i = 0; i < parentAsMult.Count(); i++)
             {
                 Card c = parentAsMult.Get(i);
                 // Exact type match, so subclasses of CardGroupAdd are not offered; the dragged
                 // card itself is skipped.
-                if (c != mcb && c.GetType().Equals(typeof(CardGroupAdd)))
+                if (c != card && c.GetType().Equals(typeof(CardGroupAdd)))
                 {
                     CardGroupAdd candidate = (CardGroupAdd)c;
                     for (int j = 0; j < candidate.Count(); j++)
@@ -63,10 +63,10 @@ namespace TalreLin.Algebra.Core.Rules
             return m_LSnapTarget.Count > 0;
         }
 
-        public void SetCardPosToNull(Card _mcb)
+        public void SetCardPosToNull(Card _Card)
         {
-            _mcb.localRect.x = 0f;
-            _mcb.localRect.y = 0f;
+            _Card.localRect.x = 0f;
+            _Card.localRect.y = 0f;
         }
 
         public void SetChildPosToNull(CardGroup _mcgb)

@@ -116,10 +116,10 @@ namespace TalreLin.Algebra.Core.Rules
             return sameCards.Count > 0;
         }
 
-        public void SetCardPosToNull(Card _mcb)
+        public void SetCardPosToNull(Card _Card)
         {
-            _mcb.localRect.x = 0f;
-            _mcb.localRect.y = 0f;
+            _Card.localRect.x = 0f;
+            _Card.localRect.y = 0f;
         }
 
         public void SetChildPosToNull(CardGroup _mcgb)

@@ -143,10 +143,10 @@ namespace TalreLin.Algebra.Core.Rules
         {
             if (_Card.GetType().Equals(typeof(CardGroupMult)))
             {
-                var cgm = (CardGroupMult)_Card;
-                if (cgm.CountPositiv() > cgm.CountNegativ())
+                var product = (CardGroupMult)_Card;
+                if (product.CountPositiv() > product.CountNegativ())
                 {
-                    foreach (EquationGroupElement C in cgm.elements)
+                    foreach (EquationGroupElement C in product.elements)
                         if (C.positive)
                             return C.card.GetType().Equals(typeof(CardElementNumber));
                 }

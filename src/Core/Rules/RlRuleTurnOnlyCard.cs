@@ -45,13 +45,13 @@ namespace TalreLin.Algebra.Core.Rules
 			if (LevelController.Instance.CardIsOnTopOfLeftBoard(card ))
 			{
 				// The chosen side is kept for ExecuteClick, so CanExecute must run first on the
-				// same card; the cast assumes each side is an addition group.
-				m_Board = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_LeftSide;
+				// same card.
+				m_Board = LevelController.Instance.GetEquationLine().m_LeftSide;
 				return true;
 			}
 			if (LevelController.Instance.CardIsOnTopOfRightBoard( card ))
 			{
-				m_Board = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_RightSide;
+				m_Board = LevelController.Instance.GetEquationLine().m_RightSide;
 				return true;
 			}	
 

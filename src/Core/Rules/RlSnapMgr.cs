@@ -24,12 +24,12 @@ namespace TalreLin.Algebra.Core.Rules
 		public static List<RlSnapTarget>	m_LSnapTarget = new List<RlSnapTarget>();
 		
 		//-------------------------
-		public static void AddCardTarget( Card mcb)
+		public static void AddCardTarget( Card card)
 		{
 			// The flag drives the highlight colour of the card.
-			mcb.isSnapPossible = true;	// afin d'avoir un affichage avec des couleurs
+			card.isSnapPossible = true;	// afin d'avoir un affichage avec des couleurs
 			
-			m_LCardTarget.Add(mcb);					
+			m_LCardTarget.Add(card);					
 		}
 		
 		//-------------------------

@@ -39,7 +39,7 @@ namespace TalreLin.Algebra.Core.Tutorials
 		public List<string> StorePresentCard()
 		{
 			List<string> LRes = new List<string>();
-			CardGroupAdd LcRightSide = (CardGroupAdd) LevelController.Instance.GetEquationLine().m_RightSide;
+			CardGroupAdd LcRightSide = LevelController.Instance.GetEquationLine().m_RightSide;
 
 			for(int i = 0; i < LcRightSide.elements.Count; i++)
 			{
@@ -60,7 +60,7 @@ namespace TalreLin.Algebra.Core.Tutorials
 			List<string> LRes 	 = new List<string>();
 			// Opposite cards on the right cancel in pairs, e.g. "a", "b", "-a" leave "b", and the
 			// result is its opposite "-b".
-			CardGroupAdd LcRightSide = (CardGroupAdd) LevelController.Instance.GetEquationLine().m_RightSide;
+			CardGroupAdd LcRightSide = LevelController.Instance.GetEquationLine().m_RightSide;
 			
 			for(int i = 0; i < LcRightSide.elements.Count; i++)
 			{
@@ -102,8 +102,8 @@ namespace TalreLin.Algebra.Core.Tutorials
 		public List<string> DetectClassicErrorCard()
 		{
 			List<string> LRes = new List<string>();
-			CardGroupAdd LcRightSide = (CardGroupAdd) LevelController.Instance.GetEquationLine().m_RightSide;
-			CardGroupAdd LcLeftSide  = (CardGroupAdd) LevelController.Instance.GetEquationLine().m_LeftSide;
+			CardGroupAdd LcRightSide = LevelController.Instance.GetEquationLine().m_RightSide;
+			CardGroupAdd LcLeftSide  = LevelController.Instance.GetEquationLine().m_LeftSide;
 
 			m_NbCardOnRight	= LcRightSide.elements.Count;
 			m_NbCardOnLeft	= LcLeftSide.elements.Count;
@@ -190,8 +190,8 @@ namespace TalreLin.Algebra.Core.Tutorials
 				else
 				{
 					m_ClassicErrorStartTime = -1.0f;
-					CardGroupAdd LcRightSide 	= (CardGroupAdd) LevelController.Instance.GetEquationLine().m_RightSide;
-					CardGroupAdd LcLeftSide 	= (CardGroupAdd) LevelController.Instance.GetEquationLine().m_LeftSide;
+					CardGroupAdd LcRightSide 	= LevelController.Instance.GetEquationLine().m_RightSide;
+					CardGroupAdd LcLeftSide 	= LevelController.Instance.GetEquationLine().m_LeftSide;
 					
 					// With no error, the saved cards are refreshed only when a side's card count
 					// changed since the stored counts.

@@ -36,7 +36,7 @@ namespace TalreLin.Algebra.Core.Tutorials
 
             // Assumes the left side is always an addition group; any other type makes the cast
             // throw.
-            var leftSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_LeftSide;
+            var leftSide = LevelController.Instance.GetEquationLine().m_LeftSide;
             int count = 0;
             // Only one level is searched: a multiplication nested deeper, or a 1 outside any
             // multiplication, is not counted.

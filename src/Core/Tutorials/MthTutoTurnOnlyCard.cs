@@ -34,7 +34,7 @@ namespace TalreLin.Algebra.Core.Tutorials
                 return true;
             }
 
-            var leftSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_LeftSide;
+            var leftSide = LevelController.Instance.GetEquationLine().m_LeftSide;
 	        var count = 0;
             
 	        // Unlike MthTutoTurnInMult, this counts matches wherever CountCard finds them, not

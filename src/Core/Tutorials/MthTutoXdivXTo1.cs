@@ -24,9 +24,9 @@ namespace TalreLin.Algebra.Core.Tutorials
         /// Adds one arrow per multiplication that is a direct child of the group; the text is
         /// placed only beside the first one found.
         /// </summary>
-        public void FindMultAndAddArrow(CardGroup mcga)
+        public void FindMultAndAddArrow(CardGroup group)
         {
-            foreach(var tmpElem in mcga.elements)
+            foreach(var tmpElem in group.elements)
             {
                 if(tmpElem.card.GetType().Equals(typeof(CardGroupMult)))
                 {
@@ -54,9 +54,9 @@ namespace TalreLin.Algebra.Core.Tutorials
             m_FirstArrow = true;
             m_OneFound = false;
 
-            var leftSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_LeftSide;
+            var leftSide = LevelController.Instance.GetEquationLine().m_LeftSide;
             FindMultAndAddArrow(leftSide);
-            var rightSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_RightSide;
+            var rightSide = LevelController.Instance.GetEquationLine().m_RightSide;
             // Arrows are added for the right side too, but DoAction checks only the left.
             FindMultAndAddArrow(rightSide);
 
@@ -70,7 +70,7 @@ namespace TalreLin.Algebra.Core.Tutorials
                 return true;
             }
 
-            var leftSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_LeftSide;
+            var leftSide = LevelController.Instance.GetEquationLine().m_LeftSide;
 	        var count = 0;
 	        
 	        leftSide.CountCard(ref count, m_CardOne);

@@ -38,7 +38,7 @@ namespace TalreLin.Algebra.Core.Tutorials
             }
 
             // Only the right side is watched; a zero on the left never ends the step.
-            var rightSide = (CardGroupAdd)LevelController.Instance.GetEquationLine().m_RightSide;
+            var rightSide = LevelController.Instance.GetEquationLine().m_RightSide;
             var count = 0;
             
             rightSide.CountCard(ref count, m_CardZero);

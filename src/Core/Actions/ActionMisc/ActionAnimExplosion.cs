@@ -39,9 +39,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 		/// <summary>
 		/// Only 4 loads anything, the flash texture; any other value does nothing.
 		/// </summary>
-		public void DoLoad(int num)
+		public void DoLoad(int step)
 		{
-			switch (num)
+			switch (step)
 			{
 				case 4:
 					m_TexEclair = (Texture2D)Resources.Load("Anims/Explosion/eclair");

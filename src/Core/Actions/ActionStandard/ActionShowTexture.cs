@@ -78,18 +78,18 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 
 		public void ComputeInter(ref int _iSeg, ref float _InterT, float _T)
 		{
-			float num = _T - this.m_StartTime;
+			float elapsed = _T - this.m_StartTime;
 			_iSeg = 0;
 			// The final target only closes the last segment, so the loop never chooses it as a
 			// start.
 			for (int i = 1; i < this.m_LPosTarget.Count - 1; i++)
 			{
-				if (this.m_LPosTarget[i].m_Time < num)
+				if (this.m_LPosTarget[i].m_Time < elapsed)
 				{
 					_iSeg = i;
 				}
 			}
-			_InterT = (num - this.m_LPosTarget[_iSeg].m_Time) / (this.m_LPosTarget[_iSeg + 1].m_Time - this.m_LPosTarget[_iSeg].m_Time);
+			_InterT = (elapsed - this.m_LPosTarget[_iSeg].m_Time) / (this.m_LPosTarget[_iSeg + 1].m_Time - this.m_LPosTarget[_iSeg].m_Time);
 			// Limits the fraction so the position and alpha stay at the end points outside the
 			// path's time range.
 			_InterT = MathUtility.AsPercent(_InterT);
