@@ -108,9 +108,9 @@ namespace TalreLin.Algebra.Core
 			tutorialManager			= new MthTutoMgr();			
 			// The tutorial manager and action manager are passed in here, so both must exist
 			// before this line.
-			levelController			= new LevelController(appStatusManager, equationCardBank, aq, mouseController, actionManager, tutorialManager);
+			levelController			= new LevelController(appStatusManager, equationCardBank, fontManager, mouseController, actionManager, tutorialManager);
 			levelResult				= new LevelResult(levelController);			
-			winMenu					= new WinMenu(ap, aq);
+			winMenu					= new WinMenu(textManager, fontManager);
 			background = GameObject.Find("Fond");
 			
 			currentLevelIndex 		= 0;
@@ -167,7 +167,7 @@ namespace TalreLin.Algebra.Core
 			if( levelController.levelPrototype.bestSolution == null )
 				actionAnimWinSubLevel	= new ActionAnimWinSubLevel1(levelController);
 			else
-				actionAnimWinSubLevel	= new ActionAnimWinSubLevel3(ap, levelResult);
+				actionAnimWinSubLevel	= new ActionAnimWinSubLevel3(textManager, levelResult);
 		}
 
 		private AudioClip FindChapterMusic(int _ChapterCurrentID)
@@ -448,7 +448,7 @@ namespace TalreLin.Algebra.Core
 				GUI.DrawTexture (DragonPos, dragonBottomText, ScaleMode.ScaleToFit);
 				
 				GUISkin oldSkin = GUI.skin;
-				GUI.skin = aq.GetFontTuto(2);
+				GUI.skin = fontManager.GetFontTuto(2);
 				GUI.Label( DragonPos, (currentLevelIndex+1).ToString());
 				GUI.skin = oldSkin;
 			}
@@ -666,7 +666,7 @@ namespace TalreLin.Algebra.Core
 			if( levelController.levelPrototype.bestSolution == null )
 				actionAnimWinSubLevel	= new ActionAnimWinSubLevel1(levelController);
 			else
-				actionAnimWinSubLevel	= new ActionAnimWinSubLevel3(ap, levelResult);
+				actionAnimWinSubLevel	= new ActionAnimWinSubLevel3(textManager, levelResult);
 		}
 		//-------------------------------------------------------------------------------
 		void OnDestroy()

@@ -27,7 +27,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 		{
 			m_Emitter = _Emitter;
 			m_HowLong = _HowLong;
-			m_Center.x = (_Center.x - 512f) * 11.4f / 1024f * (float)Screen.width / (float)Screen.height;
+			m_Center.x = (_Center.x - 512f) * 11.4f / 1024f * Screen.width / Screen.height;
 			m_Center.y = (0f - (_Center.y - 384f)) * 11.4f / 768f;
 			m_Center.z = 0f;
 			m_Theta = -(float)Math.PI * 2f / 3f;
