@@ -42,9 +42,7 @@ namespace TalreLin.Algebra.Menus
 			logger = LogManager.getLogger(GetType());
 		}
 
-		protected TextManager ap => textManager;
 		protected FontManager fontManager => FontManager.Instance;
-		protected FontManager aq => FontManager.Instance;
 
 		/// <summary>
 		/// A null scene draws the button but leaves the back action to the caller.

@@ -53,8 +53,8 @@ namespace TalreLin.Algebra.Utilities
             {
                 // The blue channel grows from 0 at the left column towards 1 at the right, the
                 // same on every row.
-                float val = ((int)i % (int)W);
-                val /= (float)(W);
+                float val = i % W;
+                val /= W;
                 m_Map[i] = new Color(1, 1, val, 1);
             }
         }

@@ -92,7 +92,7 @@ namespace TalreLin.Algebra.Menus.About
 			Rect area		= button.GetComponent<GUITexture>().GetScreenRect();
 			string label	= text;
 			if (localized)
-				label		= ap.Get(text);
+				label		= textManager.Get(text);
 			ActionFirstPage.DrawButtonText(area, label, ActionFirstPage.TextAlignment.Centered, angle);
 		}
 
@@ -100,8 +100,8 @@ namespace TalreLin.Algebra.Menus.About
 		{
 			Color oldColor		= GUI.color;
 			GUI.color			= Color.white;
-			aq.GUILabelCenteredInRect(GUIUtility.AdaptToScreenR(privacyPolicyTitle), "About.PrivacyPolicyTitle", FontManager.Type.Tutorial, 3, true);
-			aq.GUILabelCenteredInRect(GUIUtility.AdaptToScreenR(privacyPolicyRect), "About.PrivacyPolicy", FontManager.Type.Tutorial, 2, true);
+			fontManager.GUILabelCenteredInRect(GUIUtility.AdaptToScreenR(privacyPolicyTitle), "About.PrivacyPolicyTitle", FontManager.Type.Tutorial, 3, true);
+			fontManager.GUILabelCenteredInRect(GUIUtility.AdaptToScreenR(privacyPolicyRect), "About.PrivacyPolicy", FontManager.Type.Tutorial, 2, true);
 			GUI.color			= oldColor;
 		}
 			
@@ -115,7 +115,7 @@ namespace TalreLin.Algebra.Menus.About
 
 			// Save font.
 			Font myfont			= GUI.skin.font;
-			GUI.skin.font		= aq.GetFontTitle(2).font;
+			GUI.skin.font		= fontManager.GetFontTitle(2).font;
 
 			// Buttons
 			DrawButtonText(privacy, "About.Privacy", 0f);

@@ -343,12 +343,12 @@ namespace TalreLin.Algebra.Menus.Levels
                     {
                         Rect starsPosition = new Rect();
                         Rect isle = m_AIle[s].pixelInset;
-                        Rect isle2 = m_AIle[0].pixelInset;
+                        Rect firstIsle = m_AIle[0].pixelInset;
 
                         starsPosition.x = isle.x + (isle.width / 3);
                         // Every label shares the first island's vertical bottom, so the rows stay
                         // aligned while the islands bob.
-                        starsPosition.y = isle2.y + isle2.height;
+                        starsPosition.y = firstIsle.y + firstIsle.height;
                         starsPosition.width = starsPosition.height = 200 * GUIUtility.AdaptScreenHeightFactor();
 
                         string total = textManager.Get("MenuChap.ChapterX", s + 1);
@@ -378,13 +378,12 @@ namespace TalreLin.Algebra.Menus.Levels
             {
                 Rect r = new Rect((Screen.width * 5 / 6), (Screen.height - 70 * GUIUtility.AdaptScreenHeightFactor()),
                     200, 100);
-                var val = progressionManager.Progression.GetOrCreateBundle().Stars;
-                string nombre = val.ToString();
-                Vector2 size = GUIUtility.MeasureString(nombre);
+                string starCount = progressionManager.Progression.GetOrCreateBundle().Stars.ToString();
+                Vector2 size = GUIUtility.MeasureString(starCount);
                 // Right-aligns the number on the point at 5/6 of the screen width, then places the
                 // star icon and avatar after it.
                 r.x -= size.x;
-                GUI.Label(r, nombre);
+                GUI.Label(r, starCount);
                 r.x += size.x + 10 * GUIUtility.AdaptScreenHeightFactor();
                 r.width = m_TexEtoile.width * m_EtoileResize * GUIUtility.AdaptScreenHeightFactor();
                 r.height = m_TexEtoile.height * m_EtoileResize * GUIUtility.AdaptScreenHeightFactor();

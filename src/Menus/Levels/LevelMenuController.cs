@@ -142,13 +142,13 @@ namespace TalreLin.Algebra.Menus.Levels
                         "DragonsDemi/" + DragonTextureUtility.dragonTextureNames[level]);
                 }
 
-                for (int subLevel1 = 0; subLevel1 < levelBank.GetNbSubLevel(level); subLevel1++)
+                for (int subLevel = 0; subLevel < levelBank.GetNbSubLevel(level); subLevel++)
                 {
                     Dragon dragon = new Dragon();
                     dragon.dragonTexture = dragonTextures[level];
                     Rect dragonPosition = RelativeTexturePosition(dragon.dragonTexture, 80, 80);
                     dragon.level = level;
-                    dragon.subLevel = subLevel1;
+                    dragon.subLevel = subLevel;
 
                     Vector2 offset;
                     // Seven dragons per row: index 9 sits in column 2 of row 1.
@@ -173,7 +173,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
 
                     // Coloration:
-                    String subLevelId = levelBank.GetSubLevelId(level, subLevel1);
+                    String subLevelId = levelBank.GetSubLevelId(level, subLevel);
                     dragon.progression = progression.GetOrCreateBundle()
                         .GetOrCreateChapter(chapter).GetOrCreateLevel(subLevelId);
 
@@ -216,12 +216,12 @@ namespace TalreLin.Algebra.Menus.Levels
 
         private void LoadAndCenterBackground(int _ChaptitreId)
         {
-            GameObject go2 = GameObject.Find("Fond");
+            GameObject background = GameObject.Find("Fond");
 
             string textureName = "Fond" + _ChaptitreId + "b";
 
-            go2.GetComponent<GUITexture>().texture = (Texture2D) Resources.Load("Images/fond/" + textureName);
-            Center(go2);
+            background.GetComponent<GUITexture>().texture = (Texture2D) Resources.Load("Images/fond/" + textureName);
+            Center(background);
         }
 
         private static void Center(GameObject gameObject)
@@ -288,7 +288,7 @@ namespace TalreLin.Algebra.Menus.Levels
             // list.
             for (int level = 0; level < levelBank.GetNbLevel(); level++)
             {
-                for (int subLevel1 = 0; subLevel1 < levelBank.GetNbSubLevel(level); subLevel1++)
+                for (int subLevel = 0; subLevel < levelBank.GetNbSubLevel(level); subLevel++)
                 {
                     Dragon dragon = dragons[dragonIndex];
                     GUI.color = dragon.color;
